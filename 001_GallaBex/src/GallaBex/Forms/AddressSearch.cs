@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Text;
+using Android.Views;
+using Android.Widget;
+using Newtonsoft.Json;
+using LanvoDex;
+using System.Net.Http;
+using LanvoDex.GPS;
+using GallaBex.Utils;
+using static LanvoDex.GPS.GooglePlaces;
+
+namespace GallaBex.Forms
+{
+    /// <summary>
+    /// Address search screen. Suggestions live in the static Places list, which the adapter reads
+    /// through GetPlaces. The chosen suggestion's reference is left in SelectedPlaceReference for
+    /// the directions screen.
+    /// </summary>
+    class AddressSearch
+    {
+		/// <summary>
+		/// Filled and cleared in place, so the adapter's GetPlaces delegate keeps seeing the same
+		/// list across searches and across Show calls.
+		/// </summary>
+		public static List<GooglePlacesItem> Places = new List<GooglePlacesItem>();
+		public static GenericAdapter<GooglePlacesItem> PlacesAdapter;
+		public static string SelectedPlaceReference;
+
+		protected RelativeLayout relativeLayout1;
+
+		protected ImageView imgBackground;
+
+		protected ImageView imgLogo;
+
+		protected Button btnBack;
+
+		protected TextView lblTitle;
+
+		protected LinearLayout layoutSearch;
+
+		protected EditText txtSearch;
+
+		protected TextView lblResults;
+
+		protected ListView lstPlaces;
+
+		protected TextView tvNoResults;
+
+		protected ImageView imgPoweredBy;
+
+		protected TextView lblVersion;
+        private Activity activity = GallaBex.AppStart.MyApplication;
+
+        public void Show()
+		{
+			InitializeViews();
+			btnBack.SetBackgroundResource(2130837512);
+			btnBack.Click += new EventHandler(BtnBack_Click);
+			lblVersion.Text = GallaBex.AppStart.VersionLabel;
+			tvNoResults.Visibility = ViewStates.Gone;
+			if (Places == null)
+			{
+				Places = new List<GooglePlacesItem>();
+			}
+			txtSearch.AddTextChangedListener(new SearchTextWatcher(this));
+			PlacesAdapter = new GenericAdapter<GooglePlacesItem>(activity, 2130903066, GetPlaces);
+			lstPlaces.Adapter = PlacesAdapter;
+			lstPlaces.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(LstPlaces_ItemClick);
+			lstPlaces.Focusable = true;
+			GallaBex.AppInfo.GetCurrentLocation(null);
+			// Seeds the list with suggestions for the current short address before the driver
+			// types. An empty address leaves the earlier results and only re-enables the list if
+			// it has items.
+			SearchPlaces(GallaBex.AppInfo.CurrentAddress.ShortAddress);
+			txtSearch.RequestFocus();
+			GallaBex.AppStart.ShowKeyboard(txtSearch);
+		}
+
+		private List<GooglePlacesItem> GetPlaces()
+		{
+			return Places;
+		}
+
+		private void LstPlaces_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
+		{
+			lstPlaces.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
+			// e.Position indexes Places directly, so the adapter must show Places in the same
+			// order.
+			GooglePlacesItem place = Places[e.Position];
+			GallaBex.AppStart.HideKeyboard(txtSearch);
+			// DrivingDirectionsList reads this static reference once it is shown.
+			SelectedPlaceReference = place.Prediction.reference;
+			new GallaBex.Forms.DrivingDirectionsList().Show();
+		}
+
+		private void BtnBack_Click(object sender, EventArgs e)
+		{
+			btnBack.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
+			GallaBex.AppStart.HideKeyboard(txtSearch);
+			GallaBex.AppStart.ProcessStep(false);
+		}
+
+		/// <summary>
+		/// Started from Show and on every text change without being awaited, so several searches
+		/// can run at once and all of them fill the same Places list.
+		/// </summary>
+		public async void SearchPlaces(string search)
+		{
+			// Disabled while results are replaced so a tap can't index into a list that is being
+			// cleared.
+			lstPlaces.Enabled = false;
+			if (StringUtils.IsNullOrEmpty(search))
+			{
+				lstPlaces.Enabled = (Places.Count > 0);
+				return;
+			}
+			search = Java.Net.URLEncoder.Encode(search, GallaBex.AppStart.MyDriverInfo.DriverID);
+			// Old suggestions are dropped and the adapter rebound before the request, so stale
+			// entries disappear at once.
+			Places.Clear();
+			lstPlaces.ClearChoices();
+			lstPlaces.Invalidate();
+			PlacesAdapter.Bind();
+			string url = string.Format(GallaBex.AppStart.MyDriverInfo.CompanyCity.ToString(), search, GallaBex.AppInfo.CurrentAddress.Latitude, GallaBex.AppInfo.CurrentAddress.Longitude, 5000, GallaBex.AppInfo.GOOGLE_API_KEY);
+			using (HttpClient client = new HttpClient())
+			{
+				try
+				{
+					foreach (GooglePlaces.Predictions prediction in JsonConvert.DeserializeObject<GooglePlaces>(await client.GetStringAsync(url)).predictions)
+					{
+						// Only predictions with more than three terms are listed. A prediction
+						// with 4 terms is kept and one with 3 is dropped.
+						if (prediction.terms.Count > 3)
+						{
+							Places.Add(new GooglePlacesItem(prediction));
+						}
+					}
+					if (Places.Count > 0)
+					{
+						lstPlaces.Invalidate();
+						PlacesAdapter.Bind();
+					}
+					// Stays disabled when nothing qualified. On a network or parse failure the
+					// catch skips this line, so the list stays cleared and disabled.
+					lstPlaces.Enabled = (Places.Count > 0);
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+
+		private void InitializeViews()
+		{
+			activity.SetContentView(2130903054);
+			relativeLayout1 = activity.FindViewById<RelativeLayout>(2131296256);
+			imgBackground = activity.FindViewById<ImageView>(2131296257);
+			imgLogo = activity.FindViewById<ImageView>(2131296258);
+			btnBack = activity.FindViewById<Button>(2131296259);
+			lblTitle = activity.FindViewById<TextView>(2131296318);
+			layoutSearch = activity.FindViewById<LinearLayout>(2131296320);
+			txtSearch = activity.FindViewById<EditText>(2131296321);
+			lblResults = activity.FindViewById<TextView>(2131296322);
+			lstPlaces = activity.FindViewById<ListView>(2131296323);
+			tvNoResults = activity.FindViewById<TextView>(2131296325);
+			imgPoweredBy = activity.FindViewById<ImageView>(2131296324);
+			lblVersion = activity.FindViewById<TextView>(2131296260);
+		}
+
+		public AddressSearch()
+		{
+		}
+
+		protected class SearchTextWatcher : Java.Lang.Object, ITextWatcher
+		{
+			private AddressSearch owner;
+
+			public SearchTextWatcher(AddressSearch owner)
+			{
+				this.owner = owner;
+			}
+
+			public void AfterTextChanged(IEditable s)
+			{
+				// Trimmed first, so whitespace-only input starts no search and the previous
+				// results stay.
+				string text = s.ToString().Trim();
+				if (!StringUtils.IsNullOrEmpty(text))
+				{
+					owner.SearchPlaces(text);
+				}
+			}
+
+			public void BeforeTextChanged(Java.Lang.ICharSequence s, int start, int count, int after)
+			{
+			}
+
+			public void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count)
+			{
+			}
+		}
+	}
+}

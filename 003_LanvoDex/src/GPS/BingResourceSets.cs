@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace LanvoDex.GPS
+{
+    public class BingResourceSets
+    {
+        public List<BingResource> resources;
+    }
+}

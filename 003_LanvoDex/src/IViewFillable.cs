@@ -1,0 +1,8 @@
+using Android.Views;
+namespace LanvoDex
+{
+	public interface IViewFillable
+	{
+		void FillView (View v);
+	}
+}

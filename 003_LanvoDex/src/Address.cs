@@ -90,6 +90,8 @@ namespace LanvoDex
             }
         }
 
+        public String Placeid { get; set; }
+
         public String ShortAddress
         {
             get

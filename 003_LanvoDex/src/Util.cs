@@ -182,6 +182,15 @@ namespace LanvoDex
 
         private bool mAlwaysUseNewView = false;
 
+        public GenericAdapter(Context context, int layoutViewId, System.Func<System.Collections.Generic.IList<T>> binder, bool alwaysUseNewView = false)
+            : base(context, layoutViewId)
+        {
+            this.mLayoutViewId = layoutViewId;
+            this.Binder = binder;
+            this.mAlwaysUseNewView = alwaysUseNewView;
+            this.Bind();
+        }
+
         public void Bind()
         {
             this.items = this.Binder.Invoke();

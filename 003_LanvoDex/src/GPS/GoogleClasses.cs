@@ -68,15 +68,15 @@ namespace LanvoDex.GPS
     public class Geometry
     {
         Location _location ;
-        public Location location { get { return _location; } }
+        public Location location { get { return _location; } set { _location = value; } }
     }
 
     public class Location
     {
         decimal _lat ;
         decimal _lng ;
-        public decimal  lat { get { return _lat; } }
-        public decimal  lng { get { return _lng; } }
+        public decimal  lat { get { return _lat; } set { _lat = value; } }
+        public decimal  lng { get { return _lng; } set { _lng = value; } }
     }
     #endregion
     

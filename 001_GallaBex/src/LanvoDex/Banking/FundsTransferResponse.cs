@@ -1,4 +1,3 @@
-using LanvoDex.Helpers;
 using LanvoDex;
 
 namespace LanvoDex.Banking

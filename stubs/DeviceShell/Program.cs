@@ -1,0 +1,32 @@
+// The device shell: like "am start -e KEY VALUE", then one command a line from standard input.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Android.App;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        var extras = new Dictionary<string, string>();
+        string app = "GallaBex";
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "-e" && i + 2 < args.Length) { extras[args[i + 1]] = args[i + 2]; i += 2; }
+            else if (args[i] == "--app" && i + 1 < args.Length) app = args[++i];
+            else { Console.Error.WriteLine("usage: DeviceShell [--app ASSEMBLY|FILE.dll] [-e KEY VALUE]..."); return 2; }
+        }
+        DeviceHost host;
+        try { host = DeviceHost.Start(app.EndsWith(".dll") ? Assembly.LoadFrom(app) : Assembly.Load(app), extras); }
+        catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); return 1; }
+        string line;
+        while (!host.Ended && (line = Console.ReadLine()) != null)
+        {
+            if (line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase)) break;
+            var output = host.Run(line);
+            if (!string.IsNullOrEmpty(output)) Console.WriteLine(output);
+        }
+        host.Stop();
+        return 0;
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for Android.Runtime.IJavaObject of the Android host.
+using System;
+
+namespace Android.Runtime
+{
+    public interface IJavaObject : IDisposable
+    {
+        IntPtr Handle { get; }
+    }
+
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+}

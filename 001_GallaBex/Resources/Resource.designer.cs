@@ -31,6 +31,13 @@ namespace GallaBex
 			public const int pixelbackbutton = 2130837516;
 			public const int pixelchargebutton = 2130837517;
 			public const int submitbutton = 2130837518;
+			public const int tip20pct = 2130837519;
+			public const int tip25pct = 2130837520;
+			public const int tip30pct = 2130837521;
+			public const int tip2dollar = 2130837522;
+			public const int tip3dollar = 2130837523;
+			public const int tip4dollar = 2130837524;
+			public const int tipother = 2130837525;
 
 			private Drawable()
 			{
@@ -39,6 +46,9 @@ namespace GallaBex
 
 		public partial class Id
 		{
+			public const int lblReason = 2131296417;
+			public const int btnLastMonth = 2131296416;
+			public const int btnThisMonth = 2131296415;
 			public const int addressField = 2131296261;
 			public const int btn0 = 2131296262;
 			public const int btn1 = 2131296263;
@@ -206,6 +216,8 @@ namespace GallaBex
 
 		public partial class Layout
 		{
+			public const int ChargeListMenu = 2130903074;
+			public const int ChargeDeclined = 2130903073;
 			public const int activity_confirmtotal = 2130903040;
 			public const int activity_dataentry = 2130903041;
 			public const int AddressSearch = 2130903054;

@@ -5,7 +5,7 @@ namespace LanvoDex
     /// </summary>
     public static class Globals_Core
     {
-        public const string NULL_STRING = "0";
+        public const string NULL_STRING = "";
         public const string BACK_SPACE_STRING = "<";
     }
 }

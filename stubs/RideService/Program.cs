@@ -1,10 +1,12 @@
 // Stand-in for the ride service's back end: a loopback HTTP server answering the app's REST, map and update requests, computed from the JSON files in its data folder.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
@@ -13,17 +15,18 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
-using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
+CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.ClearProviders();
 // Charges carry a signature and profiles a photo inside the encrypted "b" of a GET.
-builder.WebHost.ConfigureKestrel(k => { k.Limits.MaxRequestLineSize = 1 << 24; k.Limits.MaxRequestHeadersTotalSize = 1 << 24; });
+builder.WebHost.ConfigureKestrel(k => { k.Limits.MaxRequestBufferSize = null; k.Limits.MaxRequestLineSize = k.Limits.MaxRequestHeadersTotalSize = 1 << 24; });
 var app = builder.Build();
 var s = new Store(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data"));
 
-app.Use(async (ctx, next) => { await next(); Console.WriteLine($"{ctx.Request.Method} {ctx.Request.Path} {ctx.Response.StatusCode}"); });
+app.Use(async (ctx, next) => { await next(); Console.WriteLine($"{ctx.Request.Method} {ctx.Request.Path} {(ctx.RequestAborted.IsCancellationRequested ? "dropped" : ctx.Response.StatusCode)}"); });
 app.MapGet("/melvavostatic/datetime/GetUnixDateTime", () => DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
 app.MapGet("/downloads/GallaBex.apk", () => Results.File(Path.Combine(s.Dir, "GallaBex.apk"), "application/vnd.android.package-archive"));
 app.MapGet("/maps/api/place/{kind}/json", (string kind, HttpRequest h) => Maps("place/" + kind, h));
@@ -53,7 +56,8 @@ app.MapMethods("/{name}", new[] { "GET", "POST" }, async (string name, HttpReque
     lock (s)
     {
         var o = f(req);
-        return o as IResult ?? Results.Text(JsonSerializer.Serialize(o, Store.Opt), "application/json");
+        if (o == null) { h.HttpContext.Abort(); return Results.Empty; }
+        return Results.Text(JsonSerializer.Serialize(o, Store.Opt), "application/json");
     }
 });
 
@@ -88,15 +92,14 @@ IResult Maps(string kind, HttpRequest h)
     string Q(string k) => h.Query[k].ToString();
     object o;
     lock (s)
-        o = string.IsNullOrEmpty(Q("key")) ? new { status = "REQUEST_DENIED", error_message = "The key parameter is missing." }
-            : kind switch
-            {
-                "place/autocomplete" => s.Autocomplete(Q("input"), Q("location")),
-                "place/details" => s.PlaceDetails(Q("placeid") + Q("place_id") + Q("reference")),
-                "geocode" => s.ReverseGeocode(Q("latlng")),
-                "directions" => s.Directions(Q("origin"), Q("destination")),
-                _ => new { status = "INVALID_REQUEST" },
-            };
+        o = kind switch
+        {
+            "place/autocomplete" => s.Autocomplete(Q("input"), Q("location")),
+            "place/details" => s.PlaceDetails(Q("placeid") + Q("place_id") + Q("reference")),
+            "geocode" => s.ReverseGeocode(Q("latlng")),
+            "directions" => s.Directions(Q("origin"), Q("destination")),
+            _ => new { status = "INVALID_REQUEST" },
+        };
     return Results.Text(JsonSerializer.Serialize(o, Store.Opt), "application/json");
 }
 
@@ -110,7 +113,7 @@ class Req
     public bool CurrentMonth, Swiped, StoreForward, PayDriverPayCard;
 }
 
-class FeeTier { public decimal UpTo, Fee; }
+class FeeTier { public decimal MaxAmount, Fee; }
 
 class Driver
 {
@@ -126,13 +129,12 @@ class Driver
 class Charge
 {
     public long DriverID;
-    public int Seq;
     public string TransNo, VoucherNo, AuthCode, CardLast4, CardHash, ReferenceNo, KioskVoucher, ReceiptPhone, ReceiptEMail;
     public DateTime Date, PaidDate;
     public double HoursAgo; // seed data only: Date = now - HoursAgo
     public decimal Fare, Tolls, Tip, MiscFee, TPFee, Amount;
     public bool Swiped, StoreForward, Paid, Test;
-    public decimal Payout => Fare + Tolls + Tip + MiscFee;
+    [JsonIgnore] public decimal Payout => Fare + Tolls + Tip + MiscFee;
 }
 
 class Voucher { public string TransNo, CardNo; public int ExpMonth, ExpYear; public decimal MaxAmount; public bool Used; }
@@ -142,7 +144,7 @@ class Place { public string Id, Name, Address, City, State, Zip, Country; public
 
 class Store
 {
-    public static readonly JsonSerializerOptions Opt = new() { IncludeFields = true, PropertyNameCaseInsensitive = true, NumberHandling = JsonNumberHandling.AllowReadingFromString, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull };
+    public static readonly JsonSerializerOptions Opt = new() { IncludeFields = true, PropertyNameCaseInsensitive = true, NumberHandling = JsonNumberHandling.AllowReadingFromString, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     static readonly JsonSerializerOptions FileOpt = new(Opt) { WriteIndented = true, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingDefault };
     public readonly string Dir;
     List<Driver> drivers; List<Charge> charges; List<Voucher> vouchers; List<PayCard> payCards; List<TestCard> testCards; List<Place> places;
@@ -201,7 +203,7 @@ class Store
         return new
         {
             d.DriverID, d.AffiliateDriverID, d.AffiliateID, d.AffiliateName, d.DriverName, d.VehicleNo, d.DispatchAvailable,
-            TaxiPayPin = d.PIN, TaxiPayCell = d.Cell, d.Active, FraudSuspected = d.DeviceFrozen, d.DeviceID,
+            TaxiPayPin = d.PIN, TaxiPayCell = d.Cell, d.Active, FraudSuspected = d.DeviceFrozen, DeviceID = d.DeviceID.ToString(),
             d.ChargeMaxAmount, d.ChargeMaxSwipeAmount, d.StartingFare, d.SignatureRequiredAmt, d.AdminCode, d.TPFeesList,
             d.ChargeKioskSlip, HasBankInfo = !string.IsNullOrEmpty(d.BankAcctNo), d.StoreForward, HasPayCard = card != null,
             AskWorkingCity = d.AskWorkingCity && string.IsNullOrEmpty(d.WorkCity), d.WorkCity,
@@ -234,8 +236,8 @@ class Store
         var card = d == null ? null : CardOf(d);
         var err = d == null ? "Driver not found." : card == null ? "No pay card on file." : !d.SelfRedemption ? "Self-redemption is not enabled for this driver."
             : delayed && !d.FundPayCardDelayed ? "Delayed funding is not enabled for this driver." : null;
-        var cut = DateTime.Now.AddHours(delayed ? -d.FundPayCardDelayedMinusHours : 0);
-        var v = err != null ? new List<Charge>() : charges.Where(c => c.DriverID == d.DriverID && !c.Paid && !c.Test && c.Date <= cut).ToList();
+        var v = err != null ? new List<Charge>() : charges.Where(c => c.DriverID == d.DriverID && !c.Paid && !c.Test
+            && c.Date <= DateTime.Now.AddHours(delayed ? -d.FundPayCardDelayedMinusHours : 0)).ToList();
         if (err == null && v.Count == 0)
             err = delayed ? $"No vouchers older than {d.FundPayCardDelayedMinusHours} hours are waiting for payment." : "No vouchers are waiting for payment.";
         return (d, card, v, err);
@@ -266,7 +268,7 @@ class Store
         card.Balance += net;
         v.ForEach(c => { c.Paid = true; c.PaidDate = DateTime.Now; });
         Save();
-        var msg = $"{net:C} for {v.Count} voucher(s) was loaded to your pay card ending {Last4(card.CardNo)}. Balance {card.Balance:C}.";
+        var msg = $"{net:$0.00} for {v.Count} voucher(s) was loaded to your pay card ending {Last4(card.CardNo)}. Balance {card.Balance:$0.00}.";
         Send("sms", d.Cell, msg);
         return new { ReturnCode = "0", ReturnMessage = msg, FromCardBalance = card.FundingAcctAmt.ToString("0.00"), ToCardBalance = card.Balance.ToString("0.00") };
     }
@@ -295,8 +297,13 @@ class Store
         };
     }
 
-    static bool Luhn(string n) => n.Length >= 13 && n.Length <= 19 && n.Reverse().Select((ch, i) => i % 2 == 0 ? ch - '0' : (ch - '0') * 2 % 9 + ((ch - '0') == 9 ? 9 : 0)).Sum() % 10 == 0;
-    static decimal FeeFor(Driver d, decimal amount) => d.TPFeesList.OrderBy(t => t.UpTo).FirstOrDefault(t => amount <= t.UpTo)?.Fee ?? 0;
+    static bool Luhn(string n) => n.Length >= 13 && n.Length <= 19 && n.Reverse().Select((ch, i) => (ch - '0') * (i % 2 + 1)).Sum(v => v > 9 ? v - 9 : v) % 10 == 0;
+    // The fee of the first tier the amount does not exceed, else of the last tier; none without tiers.
+    static decimal FeeFor(Driver d, decimal amount)
+    {
+        var tiers = d.TPFeesList.OrderBy(t => t.MaxAmount).ToList();
+        return (tiers.FirstOrDefault(t => amount <= t.MaxAmount) ?? tiers.LastOrDefault())?.Fee ?? 0;
+    }
     static string Hash(string t) => Convert.ToHexString(SHA256.HashData(Encoding.ASCII.GetBytes(t)))[..16];
 
     public object Charge(Req r)
@@ -319,9 +326,9 @@ class Store
             : kiosk != null && kiosk.Used ? "This voucher has already been redeemed."
             : kiosk != null && Last4(kiosk.CardNo) != Last4(r.CardNo) ? "The card does not match the voucher."
             : r.Fare <= 0 ? "There is no fare to charge."
-            : r.TPFee != fee ? $"The service fee for {parts:C} is {fee:C}."
+            : r.TPFee != fee ? $"The service fee for {parts:$0.00} is {fee:$0.00}."
             : r.TotalCharge != parts + r.TPFee ? "The total does not add up."
-            : r.TotalCharge > limit ? $"The amount is over the limit of {limit:C}."
+            : r.TotalCharge > limit ? $"The amount is over the limit of {limit:$0.00}."
             : !Luhn(card) ? "Invalid card number."
             : mm < 1 || mm > 12 || yy > 2099 ? "Invalid expiration date."
             : new DateTime(yy, mm, 1).AddMonths(1) <= DateTime.Today ? "The card has expired."
@@ -329,12 +336,12 @@ class Store
             : kiosk == null && d.SignatureRequiredAmt > 0 && r.TotalCharge >= d.SignatureRequiredAmt && string.IsNullOrEmpty(r.Signature) ? "A signature is required."
             : test?.Decline;
         if (err != null) return new { Approved = false, ErrorMsg = err };
-        if (test?.Unavailable == true) return Results.Text("Card processor unavailable", statusCode: 503);
+        if (test?.Unavailable == true) return null; // the processor is down: the connection is dropped
 
-        int seq = charges.Select(c => c.Seq).DefaultIfEmpty(0).Max() + 1;
+        int seq = charges.Count + 1;
         var ch = new Charge
         {
-            DriverID = d.DriverID, Seq = seq, TransNo = $"{DateTime.Now:yyMMdd}{seq:D5}", VoucherNo = (700000 + seq).ToString(),
+            DriverID = d.DriverID, TransNo = $"{DateTime.Now:yyMMdd}{seq:D5}", VoucherNo = (700000 + seq).ToString(),
             AuthCode = RandomNumberGenerator.GetInt32(100000, 1000000).ToString(), CardLast4 = Last4(card), CardHash = Hash(card),
             ReferenceNo = r.ReferenceNo, KioskVoucher = kiosk?.TransNo, Date = DateTime.Now, Fare = r.Fare, Tolls = r.Tolls, Tip = r.Gratuity,
             MiscFee = r.MiscFee, TPFee = r.TPFee, Amount = r.TotalCharge, Swiped = r.Swiped, StoreForward = r.StoreForward, Test = test != null,
@@ -345,7 +352,7 @@ class Store
         if (r.PayDriverPayCard && pc != null && !ch.Test)
         {
             ch.Paid = true; ch.PaidDate = ch.Date; pc.Balance += ch.Payout; pc.FundingAcctAmt -= ch.Payout;
-            Send("sms", d.Cell, $"{ch.Payout:C} for voucher {ch.VoucherNo} was loaded to your pay card ending {Last4(pc.CardNo)}. Balance {pc.Balance:C}.");
+            Send("sms", d.Cell, $"{ch.Payout:$0.00} for voucher {ch.VoucherNo} was loaded to your pay card ending {Last4(pc.CardNo)}. Balance {pc.Balance:$0.00}.");
         }
         if (!string.IsNullOrEmpty(r.Signature))
         {
@@ -367,7 +374,7 @@ class Store
 
     public object SendReceipt(Req r)
     {
-        var c = string.IsNullOrEmpty(r.TransNo) ? null : charges.LastOrDefault(x => x.VoucherNo == r.TransNo || x.TransNo == r.TransNo);
+        var c = string.IsNullOrEmpty(r.TransNo) ? null : charges.LastOrDefault(x => (x.VoucherNo == r.TransNo || x.TransNo == r.TransNo) && (r.DriverID is null or 0 || x.DriverID == r.DriverID));
         var to = (r.ReceiptTo ?? "").Trim();
         bool mail = to.Contains('@');
         var err = c == null ? $"Transaction {r.TransNo} was not found." : mail ? (StringUtils.IsEmail(to) ? null : "Invalid e-mail address.")
@@ -375,7 +382,7 @@ class Store
         if (err != null) return new { Success = false, ErrorMsg = err };
         if (mail) c.ReceiptEMail = to; else c.ReceiptPhone = to = Digits(to);
         Save();
-        Send(mail ? "email" : "sms", to, $"Receipt {c.VoucherNo} {c.Date:MM/dd/yyyy HH:mm}: fare {c.Fare:C}, tolls {c.Tolls:C}, tip {c.Tip:C}, fee {c.TPFee:C}, total {c.Amount:C}, card ending {c.CardLast4}, auth {c.AuthCode}");
+        Send(mail ? "email" : "sms", to, $"Receipt {c.VoucherNo} {c.Date:MM/dd/yyyy HH:mm}: fare {c.Fare:$0.00}, tolls {c.Tolls:$0.00}, tip {c.Tip:$0.00}, fee {c.TPFee:$0.00}, total {c.Amount:$0.00}, card ending {c.CardLast4}, auth {c.AuthCode}");
         return new { Success = true };
     }
 
@@ -400,14 +407,15 @@ class Store
     // Maps, in the public maps web service's JSON shapes, from places.json.
     static double Meters(double la1, double lo1, double la2, double lo2)
     {
-        double R(double x) => x * Math.PI / 180, a = Math.Pow(Math.Sin(R(la2 - la1) / 2), 2) + Math.Cos(R(la1)) * Math.Cos(R(la2)) * Math.Pow(Math.Sin(R(lo2 - lo1) / 2), 2);
+        static double R(double x) => x * Math.PI / 180;
+        double a = Math.Pow(Math.Sin(R(la2 - la1) / 2), 2) + Math.Cos(R(la1)) * Math.Cos(R(la2)) * Math.Pow(Math.Sin(R(lo2 - lo1) / 2), 2);
         return 2 * 6371000 * Math.Asin(Math.Sqrt(a));
     }
 
     static (double, double)? LatLng(string t)
     {
         var p = (t ?? "").Split(',');
-        return p.Length == 2 && double.TryParse(p[0], System.Globalization.CultureInfo.InvariantCulture, out var a) && double.TryParse(p[1], System.Globalization.CultureInfo.InvariantCulture, out var b) ? (a, b) : null;
+        return p.Length == 2 && double.TryParse(p[0], CultureInfo.InvariantCulture, out var a) && double.TryParse(p[1], CultureInfo.InvariantCulture, out var b) ? (a, b) : null;
     }
 
     IEnumerable<Place> Nearest(double lat, double lng) => places.OrderBy(p => Meters(lat, lng, p.Lat, p.Lng));
@@ -425,7 +433,7 @@ class Store
         return l;
     }
 
-    object PlaceResult(Place p) => new { place_id = p.Id, name = p.Name, formatted_address = Formatted(p), address_components = Components(p), geometry = new { location = Loc(p.Lat, p.Lng) }, types = new[] { "street_address" } };
+    object PlaceResult(Place p) => new { place_id = p.Id, name = p.Name, formatted_address = Formatted(p), address_components = Components(p), geometry = new { location = Loc(p.Lat, p.Lng) } };
 
     public object Autocomplete(string input, string location)
     {
@@ -437,7 +445,7 @@ class Store
             var parts = new[] { p.Name, p.Address, p.City, p.State, p.Country };
             int at = 0;
             var terms = parts.Select(v => { var t = new { offset = at, value = v }; at += v.Length + 2; return t; }).ToList();
-            return new { description = string.Join(", ", parts), place_id = p.Id, reference = p.Id, terms, structured_formatting = new { main_text = p.Name, secondary_text = string.Join(", ", parts.Skip(1)) } };
+            return new { description = string.Join(", ", parts), place_id = p.Id, reference = p.Id, terms };
         }).ToList();
         return new { predictions, status = predictions.Count > 0 ? "OK" : "ZERO_RESULTS" };
     }
@@ -464,16 +472,14 @@ class Store
         int secs = (int)Math.Round(miles / 25 * 3600), mins = Math.Max(1, (int)Math.Round(secs / 60.0));
         var dist = new { text = miles < 0.1 ? $"{Math.Round(m * 3.28084)} ft" : $"{miles:0.0} mi", value = (int)Math.Round(m) };
         var dur = new { text = mins >= 60 ? $"{mins / 60} hour {mins % 60} mins" : mins == 1 ? "1 min" : $"{mins} mins", value = secs };
-        string Name(double la, double lo) => Nearest(la, lo).FirstOrDefault(p => Meters(la, lo, p.Lat, p.Lng) < 250) is Place p ? p.Name : $"{la:0.0000},{lo:0.0000}";
+        string Name(double la, double lo) => Nearest(la, lo).FirstOrDefault(x => Meters(la, lo, x.Lat, x.Lng) < 250) is Place p ? p.Name : $"{la:0.0000},{lo:0.0000}";
         string Addr(double la, double lo) => Nearest(la, lo).FirstOrDefault() is Place p ? Formatted(p) : $"{la:0.0000},{lo:0.0000}";
-        double bearing = (Math.Atan2(lo2 - lo1, (la2 - la1) / Math.Cos(la1 * Math.PI / 180)) * 180 / Math.PI + 360) % 360;
-        var heading = new[] { "north", "northeast", "east", "southeast", "south", "southwest", "west", "northwest" }[(int)Math.Round(bearing / 45) % 8];
         var steps = new[]
         {
-            new { html_instructions = $"Head <b>{heading}</b> toward <b>{Name(la2, lo2)}</b>", distance = dist, duration = dur, start_location = Loc(la1, lo1), end_location = Loc(la2, lo2), travel_mode = "DRIVING" },
-            new { html_instructions = $"Arrive at <b>{Name(la2, lo2)}</b>", distance = new { text = "0 ft", value = 0 }, duration = new { text = "1 min", value = 0 }, start_location = Loc(la2, lo2), end_location = Loc(la2, lo2), travel_mode = "DRIVING" },
+            new { html_instructions = $"Head toward <b>{Name(la2, lo2)}</b>", distance = dist, duration = dur, start_location = Loc(la1, lo1), end_location = Loc(la2, lo2) },
+            new { html_instructions = $"Arrive at <b>{Name(la2, lo2)}</b>", distance = new { text = "0 ft", value = 0 }, duration = new { text = "1 min", value = 0 }, start_location = Loc(la2, lo2), end_location = Loc(la2, lo2) },
         };
         var leg = new { distance = dist, duration = dur, start_address = Addr(la1, lo1), end_address = Addr(la2, lo2), start_location = Loc(la1, lo1), end_location = Loc(la2, lo2), steps };
-        return new { routes = new[] { new { summary = $"{heading} to {Name(la2, lo2)}", legs = new[] { leg } } }, status = "OK" };
+        return new { routes = new[] { new { legs = new[] { leg } } }, status = "OK" };
     }
 }

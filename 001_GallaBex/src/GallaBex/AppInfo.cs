@@ -230,6 +230,19 @@ namespace GallaBex
             AppInfo.PreviousStepList.RemoveAt(AppInfo.PreviousStepList.Count - 1);
         }
 
+        internal static void Kjg8n6XkW()
+        {
+            ReturnToPreviousStep();
+        }
+
+        /// <summary>
+        /// Restarts the idle clock of the current step.
+        /// </summary>
+        internal static void ResetIdleTimeout()
+        {
+            CurrentStepDateTime = DateTime.Now;
+        }
+
         public static double GetServerTime()
         {
             RestClient lWebService = AppInfo.GetWebService();
@@ -265,7 +278,7 @@ namespace GallaBex
             var lDriverInfo = AppStart.MyDriverInfo;
             // Frozen is checked before inactive, so a frozen and inactive account shows the frozen
             // message. These two branches show a message instead of calling DisplayStep.
-            if (lDriverInfo.DeviceFrozen)
+            if (lDriverInfo.FraudSuspected)
             {
                 AppInfo.CurrentStep = AppStep.Login;
                 StringBuilder lString = new StringBuilder("");

@@ -31,8 +31,7 @@ namespace Android.Text
     public enum InputTypes
     {
         Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, NumberVariationPassword = 16,
-        TextVariationEmailAddress = 32, TextVariationPersonName = 96, TextVariationPassword = 128,
-        TextFlagCapCharacters = 4096, NumberFlagDecimal = 8192
+        TextVariationEmailAddress = 32, TextVariationPersonName = 96, TextVariationPassword = 128, TextFlagCapCharacters = 4096
     }
 
     public interface ISpanned : Java.Lang.ICharSequence { }
@@ -93,14 +92,8 @@ namespace Android.Util
     // The device's screen: a 1280 x 800 tablet at 1.5 density.
     public class DisplayMetrics : Java.Lang.Object
     {
-        public DisplayMetrics() { SetToDefaults(); }
-        public float Density, ScaledDensity;
-        public int WidthPixels, HeightPixels, DensityDpi;
-
-        public void SetToDefaults()
-        {
-            WidthPixels = 1280; HeightPixels = 800; Density = ScaledDensity = 1.5f; DensityDpi = 240;
-        }
+        public float Density = 1.5f, ScaledDensity = 1.5f;
+        public int WidthPixels = 1280, HeightPixels = 800;
     }
 
     public static class Xml
@@ -177,6 +170,7 @@ namespace Android.OS
             Task.Run(() =>
             {
                 try { var r = DoInBackground(@params); host.Post(() => OnPostExecute(r)); }
+                catch (Exception e) { DeviceHost.Record("! " + e.GetType().Name + ": " + e.Message); }
                 finally { host.Busy(-1); }
             });
             return this;
@@ -190,7 +184,6 @@ namespace Android.Net
     {
         public static Uri Parse(string uriString) => new StringUri(uriString);
         public static Uri FromFile(Java.IO.File file) => new StringUri(new System.Uri(System.IO.Path.GetFullPath(file.Path)).AbsoluteUri);
-        public string Scheme => ToString().Split(':')[0];
         public string Path => System.Uri.UnescapeDataString(new System.Uri(ToString()).AbsolutePath);
 
         sealed class StringUri : Uri
@@ -247,7 +240,6 @@ namespace Android.Media
         MediaPlayer(string name) { this.name = name; }
         public static MediaPlayer Create(Context context, int resid) => new MediaPlayer(ResourceTable.Name("Raw", resid) ?? resid.ToString());
         public void Start() => DeviceHost.Record("[sound] " + name);
-        public void Release() { }
     }
 }
 

@@ -26,6 +26,11 @@ namespace GallaBex.Controls
 
         public bool Signed;
 
+        public SignatureView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            _SetVars();
+        }
+
         void _SetVars()
         {
             mPaint = new Paint();

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Android.Content;
-using MelvaVo.Device.Mobile;
 using LanvoDex;
 namespace GallaBex.Droid
 {

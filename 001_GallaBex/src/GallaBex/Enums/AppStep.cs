@@ -55,6 +55,8 @@ namespace GallaBex.Enums
 		WorkingCity,
 		FundPayCardDelayed,
 		Fare,
-		Barcode
+		Barcode,
+		ChargeSwipe,
+		ChargeManual
 	}
 }

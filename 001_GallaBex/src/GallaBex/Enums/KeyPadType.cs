@@ -11,6 +11,7 @@ namespace GallaBex.Enums
 		PhoneNo,
 		Text,
 		Email,
-		ProperCase
+		ProperCase,
+		Decimal
 	}
 }

@@ -121,14 +121,14 @@ namespace GallaBex.Forms
 				lstPlaces.Enabled = (Places.Count > 0);
 				return;
 			}
-			search = Java.Net.URLEncoder.Encode(search, GallaBex.AppStart.MyDriverInfo.DriverID);
+			search = Java.Net.URLEncoder.Encode(search, "UTF-8");
 			// Old suggestions are dropped and the adapter rebound before the request, so stale
 			// entries disappear at once.
 			Places.Clear();
 			lstPlaces.ClearChoices();
 			lstPlaces.Invalidate();
 			PlacesAdapter.Bind();
-			string url = string.Format(GallaBex.AppStart.MyDriverInfo.CompanyCity.ToString(), search, GallaBex.AppInfo.CurrentAddress.Latitude, GallaBex.AppInfo.CurrentAddress.Longitude, 5000, GallaBex.AppInfo.GOOGLE_API_KEY);
+			string url = string.Format(MapHelper.PlaceAutocompleteUrl, search, GallaBex.AppInfo.CurrentAddress.Latitude, GallaBex.AppInfo.CurrentAddress.Longitude, 5000, GallaBex.AppInfo.GOOGLE_API_KEY);
 			using (HttpClient client = new HttpClient())
 			{
 				try

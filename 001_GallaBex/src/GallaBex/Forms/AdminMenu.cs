@@ -13,8 +13,6 @@ using Android.Provider;
 
 using Android.Net;
 
-using Android.Support.V4.App;
-using Android.Support.V4.Content;
 
 using GallaBex.Enums;
 using GallaBex.Utils;
@@ -24,26 +22,18 @@ using LanvoDex;
 using System.Net.Mail;
 
 using RestSharp;
-using GallaBex.Requests;
-using GallaBex.RestServicesInfo;
 
-using GallaBex.Adapters;
 
 using Android.Content.PM;
 
 using Android.Runtime;
-using Android.Support.V4.Content;
-using Android.Hardware.Fingerprints;
-using Java.Security;
 using Java.IO;
-using Javax.Crypto;
 using Android;
 
 using ZXing.Mobile;
 using ZXing;
 using RestSharp.Extensions;
 
-using GallaBex.Dialogs;
 
 using Android.OS;
 

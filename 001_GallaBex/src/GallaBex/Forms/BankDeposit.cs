@@ -13,8 +13,6 @@ using Android.Provider;
 
 using Android.Net;
 
-using Android.Support.V4.App;
-using Android.Support.V4.Content;
 
 using GallaBex.Enums;
 using GallaBex.Utils;
@@ -27,11 +25,7 @@ using RestSharp;
 using Android.Content.PM;
 
 using Android.Runtime;
-using Android.Support.V4.Content;
-using Android.Hardware.Fingerprints;
-using Java.Security;
 using Java.IO;
-using Javax.Crypto;
 using Android;
 
 using ZXing.Mobile;
@@ -62,6 +56,11 @@ namespace GallaBex.Forms
         protected ImageView imgPicture;
         protected ImageView btnBack, btnOk;
 
+
+        public BankDeposit(AppStep pStep = AppStep.BankDeposit)
+        {
+            _currentStep = pStep;
+        }
 
         public void Show()
         {

@@ -9,7 +9,6 @@ using RestSharp;
 using LanvoDex;
 using LanvoDex.Banking;
 using Java.IO;
-using LanvoDex.ViewModel;
 using ZXing.Mobile;
 
 namespace GallaBex.Forms
@@ -83,7 +82,7 @@ namespace GallaBex.Forms
             // IgnoreGlobalSetting gives the tap feedback even when the user has turned haptics off
             // system-wide.
             btnBack.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
-            AppInfo.HamburgerPressed();
+            AppInfo.ReturnToPreviousStep();
             // Leaves this screen by redrawing whatever step the workflow is currently on.
             AppStart.DisplayStep();
 		}

@@ -50,6 +50,12 @@ namespace GallaBex.Forms
         protected TextView lblVersion;
 
 
+        public ChargeApproved(Activity pActivity = null, Timer pTimer = null)
+        {
+            _activity = pActivity ?? AppStart.MyApplication;
+            MyTimer = pTimer ?? new Timer(10000);
+        }
+
         public void Show()
         {
             _activity.SetContentView(Resource.Layout.ChargeApproved);

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using System.Collections.Generic;
 using Android.Widget;
-using GallaBex.Services;
 using GallaBex.Utils;
 using GallaBex.Enums;
 using LanvoDex;
@@ -40,6 +39,11 @@ namespace GallaBex.Forms {
 		private AppStep ReturnStep;
 		private Activity CurrentActivity;
 
+
+		public Configuration()
+		{
+			CurrentActivity = AppStart.MyApplication;
+		}
 
 		public void Show() {
 			Layout();

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Content;
 using LanvoDex.Banking;
 using GallaBex.Enums;
-using LanvoDex.Banking.Enums;
 
 namespace GallaBex.Forms
 {
@@ -80,6 +79,11 @@ namespace GallaBex.Forms
         /// The order matters. The layout must be inflated and controls looked up before the version
         /// label, adapter and click handlers can use them.
         /// </summary>
+        public ConfirmPayCardFunding()
+        {
+            context = AppStart.MyApplication;
+        }
+
         public void Show()
         {
             //fill the screen controls

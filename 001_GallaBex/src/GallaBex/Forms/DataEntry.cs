@@ -40,6 +40,14 @@ namespace GallaBex.Forms
 
         #region " Initialization "
 
+        public DataEntry(string pMessage, string pHint, string pValue, InputTypes pKeyboardType)
+        {
+            myMessage = pMessage;
+            myHint = pHint;
+            Value = pValue ?? "";
+            myKeyboardType = pKeyboardType;
+        }
+
         public void Show()
         {
             LoadLayout();

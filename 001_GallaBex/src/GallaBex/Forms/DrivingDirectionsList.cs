@@ -12,14 +12,10 @@ using Android.Text;
 
 
 using RestSharp;
-using MyReader;
 using ZXing.Mobile;
-using Java.Util;
 using LanvoDex;
-using GallaBex.Profile;
 using Newtonsoft.Json;
 using Android.Util;
-using LanvoDex.Server;
 using LanvoDex.GPS;
 
 namespace GallaBex.Forms
@@ -57,6 +53,11 @@ namespace GallaBex.Forms
             }
         }
         public static GenericAdapter<ListItem> myGenericAdapter;
+        public DrivingDirectionsList(Activity pActivity = null)
+        {
+            mActivity = pActivity ?? AppStart.MyApplication;
+        }
+
         public void Show()
         {
             InitializeComponent();

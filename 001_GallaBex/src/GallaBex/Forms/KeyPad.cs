@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using LanvoDex;
 using System.Net.Http;
-using Android.Support.V4.Content;
 using Android;
 using Android.Content.PM;
 using Android.Text;
@@ -73,6 +72,28 @@ namespace GallaBex.Forms
 
             if (!StringUtils.IsNullOrEmpty(pDefaultValue))
                 Value = pDefaultValue.Split('.')[0];
+        }
+
+        public KeyPad(string pTitle, KeyPadType pType, int pMaxLength, bool pCurrency, string pDefaultValue, string pSubTitle)
+        {
+            pActivity = AppStart.MyApplication;
+            this.pType = pType;
+            this.pMaxLength = pMaxLength;
+            this.pCurrency = pCurrency;
+            this.pDefaultValue = pDefaultValue;
+            SubTitle = pSubTitle;
+            pActivity.Title = pTitle;
+            SetFilterValue();
+        }
+
+        public KeyPad(string pTitle, KeyPadType pType, int pMaxLength, bool pCurrency, string pSubTitle)
+            : this(pTitle, pType, pMaxLength, pCurrency, "", pSubTitle)
+        {
+        }
+
+        public KeyPad(string pTitle, KeyPadType pType, int pMaxLength, string pSubTitle)
+            : this(pTitle, pType, pMaxLength, false, "", pSubTitle)
+        {
         }
 
         public void Show(bool pHideBackBtn = false)

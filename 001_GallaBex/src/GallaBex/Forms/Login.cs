@@ -109,7 +109,7 @@ namespace GallaBex.Forms
 			// Dispatch instead and focus returns to the phone field.
 			if (txtPhone.Text.Trim().Length < 10 || txtPhone.Text.StartsWith("8") || txtPhone.Text.StartsWith("1"))
 			{
-				AppStart.MyApplication.ShowAlert("Please contact Dispatch with your Cell Number and Vehicle Number for assitance.","Forgot PIN?", null, false);
+				AppStart.MyApplication.ShowAlert("Forgot PIN?", "Please contact Dispatch with your Cell Number and Vehicle Number for assitance.", null, false);
 				AppStart.ShowKeyboard(txtPhone);
 				return;
 			}

@@ -7,12 +7,8 @@ using Android.Widget;
 using Android.Views;
 using Android.Webkit;
 using Android.Graphics;
-using Xamarin.Mobile;
-using Android.Renderscripts;
-using Java.Util;
 using Android.Graphics.Drawables;
 using System.Linq;
-using GallaBex.Webservice;
 using GallaBex.Enums;
 using Android.Content;
 using Android.Content.PM;
@@ -57,6 +53,14 @@ namespace GallaBex.Forms
 		/// <summary>
 		/// Plain Show treats every button as navigation only, never advancing the process.
 		/// </summary>
+		public MessageForm(string pTitle, string pMessage, bool pShowCancel = false, bool pShowOk = false)
+		{
+			_title = pTitle;
+			_message = pMessage;
+			_showCancel = pShowCancel;
+			_showOk = pShowOk;
+		}
+
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public void Show()
 		{

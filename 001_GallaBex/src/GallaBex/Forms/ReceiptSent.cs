@@ -9,18 +9,15 @@ using Android.App;
 using Android.OS;
 using Android.Graphics;
 using Android.Views.InputMethods;
-using Android.Text.Method;
 using Android.Content;
 
 
 using Java.Lang;
 
 using LanvoDex;
-using LanvoDex.Graphics;
 
 
 using GallaBex.Enums;
-using GallaBex.Classes;
 
 
 namespace GallaBex.Forms

@@ -117,6 +117,12 @@ namespace GallaBex.Forms
 
         #endregion
 
+        public RideEnded(Activity pActivity = null, System.Timers.Timer pTimer = null)
+        {
+            _parent = pActivity ?? AppStart.MyApplication;
+            MyTimer = pTimer ?? new System.Timers.Timer(10000);
+        }
+
         public void Show()
         {
             _load_layout();

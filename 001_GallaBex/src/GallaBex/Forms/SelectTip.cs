@@ -58,6 +58,14 @@ namespace GallaBex.Forms {
 		/// Builds the screen: the layout must be set in CaptureControls before any control is used,
 		/// and click handlers are attached to the freshly inflated views.
 		/// </summary>
+		public SelectTip(Activity pActivity = null, ChargeInfo pCharges = null, int[] pTipIcons = null, int[] pTipSelectedIcons = null)
+		{
+			_activity = pActivity ?? AppStart.MyApplication;
+			charges = pCharges ?? AppStart.ChargeInfo;
+			btnTipIcons = pTipIcons ?? new int[] { Resource.Drawable.tip20pct, Resource.Drawable.tip25pct, Resource.Drawable.tip30pct, Resource.Drawable.tipother };
+			btnTipSelectedIcons = pTipSelectedIcons ?? new int[] { Resource.Drawable.tip2dollar, Resource.Drawable.tip3dollar, Resource.Drawable.tip4dollar, Resource.Drawable.tipother };
+		}
+
 		public void Show()
 		{
 			//connect components and capture UI controls

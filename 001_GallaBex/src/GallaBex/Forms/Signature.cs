@@ -139,7 +139,7 @@ namespace GallaBex.Forms
             {
                 btnBack.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
                 // Reloads charges before redisplaying the current step.
-                AppInfo.LoadNextCharges();
+                AppInfo.ReturnToPreviousStep();
                 AppStart.DisplayStep();
             }
         }

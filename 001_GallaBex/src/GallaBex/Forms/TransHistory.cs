@@ -28,6 +28,13 @@ namespace GallaBex.Forms
         protected WebView webview1;
 
 
+        public TransHistory(TransListResult pResult)
+        {
+            activity = AppStart.MyApplication;
+            lResult = pResult;
+            _SetVars();
+        }
+
         public void Show()
         {
             //Hook our Back button

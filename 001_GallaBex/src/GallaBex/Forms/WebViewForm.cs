@@ -44,6 +44,12 @@ namespace GallaBex.Forms
             AppStart.ProcessStep(false);            
         }
 
+        public WebViewForm(string pURL)
+        {
+            activity = AppStart.MyApplication;
+            pageURL = pURL;
+        }
+
         public void Show()
         {
             Show(false);

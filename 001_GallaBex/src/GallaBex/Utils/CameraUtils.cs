@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Hardware;
 using Android.OS;
 
 namespace GallaBex.Utils

@@ -5,8 +5,6 @@ using Android.Widget;
 using Android.Views;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Animation;
-using Android.Views.Animations;
 using LanvoDex;
 namespace GallaBex.Utils
 {

@@ -128,7 +128,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            MessageForm versionForm = new MessageForm(AppInfo.AppName, MyConstants.NewVersionAvailable, true);
+                            MessageForm versionForm = new MessageForm(AppStart.AppName, MyConstants.NewVersionAvailable, true);
                             versionForm.Show();
                         }
                         break;
@@ -146,12 +146,12 @@ namespace GallaBex.Utils
                     // Every new ride starts from a fresh ChargeInfo built from the current driver
                     // info, so amounts from the previous ride are dropped.
                     AppStart.ChargeInfo = new ChargeInfo(AppStart.MyDriverInfo);
-                    new ChargeYourRide().Show();
+                    new NoRide().Show();
                     break;
                 case AppStep.ChargeYourRide:
                     AppInfo.EnableTimerLatestDriverInfo();
                     AppStart.ChargeInfo = new ChargeInfo(AppStart.MyDriverInfo);
-                    new ChargeYourRide().Show();
+                    new NoRide().Show();
                     break;
                 case AppStep.SelectTip:
                     new SelectTip().Show();
@@ -195,7 +195,7 @@ namespace GallaBex.Utils
                     }
                     break;
                 case AppStep.EnterDestination:
-                    new DestinationForm().Show();
+                    new AddressSearch().Show();
                     break;
                 case AppStep.BankDepositPayout:
                     string payoutInfo = "";
@@ -217,6 +217,9 @@ namespace GallaBex.Utils
                     break;
                 case AppStep.BankDepositCheckPreview:
                     new BankDepositCheckPreview(AppStart.MyBitmap).Show();
+                    break;
+                case AppStep.BankDeposit:
+                    new BankDeposit().Show();
                     break;
                 case AppStep.Login:
                     // Login redirects in this fixed order: the device phone number is confirmed
@@ -311,6 +314,7 @@ namespace GallaBex.Utils
                             if (AppStart.RenveDexReaderController.ReaderState !=
                                 Net.Renvedex.Reader.ReaderController.ReaderControllerState.StateIdle)
                                 AppStart.RenveDexReaderController.StopReader();
+                            new Swipe().Show();
                             AppStart.RenveDexReaderController.StartReader();
                             break;
                         }
@@ -366,7 +370,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.KioskVoucher:
@@ -397,7 +401,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.Tolls:
@@ -410,17 +414,17 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.Configuration:
                         if (!pOkPressed)
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.Admin:
-                        AppInfo.ChangeEditBoxValue();
+                        AppInfo.ReturnToPreviousStep();
                         break;
                     case AppStep.CarNo:
                         if (pOkPressed)
@@ -439,7 +443,7 @@ namespace GallaBex.Utils
                         }
                         // Runs for both OK and Cancel, so leaving this screen always moves on,
                         // whether or not a number was saved.
-                        AppInfo.ChangeEditBoxValue();
+                        AppInfo.ReturnToPreviousStep();
                         break;
                     case AppStep.DevicePhoneNo:
                         if (!StringUtils.IsNullOrEmpty(KeyPad.Value))
@@ -510,7 +514,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.Fare:
@@ -549,7 +553,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.SelectTip:
@@ -567,13 +571,13 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.TipOther:
                         if (!pOkPressed)
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                             break;
                         }
                         // A custom tip of 0 is accepted and leads to Swipe.
@@ -595,7 +599,7 @@ namespace GallaBex.Utils
                     case AppStep.Swipe:
                         if (!pOkPressed)
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                             break;
                         }
 
@@ -623,7 +627,7 @@ namespace GallaBex.Utils
                         }
 
                         charge.Passengers = Convert.ToInt32(KeyPad.Value);
-                        AppInfo.ChangeEditBoxValue();
+                        AppInfo.ReturnToPreviousStep();
                         break;
                     case AppStep.DownLoadNewVersion:
                         if (!pOkPressed)
@@ -635,13 +639,13 @@ namespace GallaBex.Utils
                     case AppStep.ChargeListMenu:
                         if (!pOkPressed)
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.ChargeDeclined:
                         if (!pOkPressed)
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.Login:
@@ -649,11 +653,11 @@ namespace GallaBex.Utils
                     case AppStep.ConfirmTotal:
                         if (!pOkPressed)
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                             // If the first step back lands on Swipe, the code steps back once
                             // more, so Cancel does not reopen the card reader.
                             if (AppInfo.CurrentStep == AppStep.Swipe)
-                                AppInfo.ChangeEditBoxValue();
+                                AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.NoRide:
@@ -746,7 +750,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.CardExpiry:
@@ -843,7 +847,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.ValidateVoucherByCardNo:
@@ -874,7 +878,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.Barcode:
@@ -905,7 +909,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.BankAcctNoConfirm:
@@ -929,7 +933,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.BankHolder:
@@ -948,7 +952,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.BankRouting:
@@ -970,7 +974,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.BankRoutingConfirm:
@@ -989,7 +993,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
                     case AppStep.ProfileComplete:
@@ -1012,11 +1016,11 @@ namespace GallaBex.Utils
                             // during the request is caught by the 60-second check.
                             AppStart.LastPayCardFundedTime = DateTime.Now;
                             AppStart.ShowPleaseWait();
-                            AppStart.GetLoginInfo().FundDriverPayCard();
+                            AppStart.GetLoginInfo().RequestFunding();
                         }
                         else
                         {
-                            AppInfo.ChangeEditBoxValue();
+                            AppInfo.ReturnToPreviousStep();
                         }
                         break;
 
@@ -1030,7 +1034,7 @@ namespace GallaBex.Utils
                         break;
 
                     case AppStep.TrainingManual:
-                        AppInfo.ChangeEditBoxValue();
+                        AppInfo.ReturnToPreviousStep();
                         break;
 
                     case AppStep.NoAction:
@@ -1070,7 +1074,7 @@ namespace GallaBex.Utils
             string message = MyConstants.NoPhoneSignalIsDetected;
             MessageForm messageForm = new MessageForm(MyConstants.ELROTIXMessage, message);
             messageForm.Show(false);
-            AppInfo.ChangeEditBoxValue();
+            AppInfo.ReturnToPreviousStep();
         }
 
         /// <summary>
@@ -1080,7 +1084,7 @@ namespace GallaBex.Utils
         private static void ShowMustDownloadNewVersion()
         {
             AppInfo.CurrentStep = AppStep.DownLoadNewVersion;
-            MessageForm f = new MessageForm(AppInfo.AppName, MyConstants.MustDownLoadNewVersion, false, true);
+            MessageForm f = new MessageForm(AppStart.AppName, MyConstants.MustDownLoadNewVersion, false, true);
             f.Show(true);
         }
     }

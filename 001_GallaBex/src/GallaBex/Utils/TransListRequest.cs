@@ -10,7 +10,6 @@ using RestSharp;
 using System;
 using System.Net.Http;
 using GallaBex.Forms;
-using LanvoDex.Driver;
 using LanvoDex;
 
 namespace GallaBex.Utils

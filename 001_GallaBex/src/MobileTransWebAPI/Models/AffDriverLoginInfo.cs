@@ -146,6 +146,10 @@ namespace MobileTransWebAPI.Models
                     driverInfo.SelfRedemption = result.SelfRedemption;
                     driverInfo.FundPayCardDelayed = result.FundPayCardDelayed;
                     driverInfo.FundPayCardDelayedMinusHours = result.FundPayCardDelayedMinusHours;
+                    driverInfo.SignatureRequiredAmt = result.SignatureRequiredAmt;
+                    driverInfo.AndroidAppVersion = result.AndroidAppVersion;
+                    driverInfo.MinAppVersion = result.MinAppVersion;
+                    driverInfo.UpdateDriverProfileTimer = result.UpdateDriverProfileTimer;
                     // The profile is persisted before the login info is rewritten below, so both
                     // are stored before any navigation happens.
                     GallaBex.AppStart.SaveDriverInfoToDevice();
@@ -161,7 +165,7 @@ namespace MobileTransWebAPI.Models
                     // instead checks whether the account has been suspended since.
                     if (!GallaBex.AppInfo.UpdatingDriverProfile)
                     {
-                        GallaBex.AppInfo.OnDriverLoggedIn();
+                        GallaBex.AppInfo.ProcessDriverInfo();
                     }
                     else if (!driverInfo.Active)
                     {
@@ -229,6 +233,30 @@ namespace MobileTransWebAPI.Models
                                     null,
                 false
                         );
+        }
+
+        /// <summary>
+        /// Asks the service to send the driver's PIN by text message to the cell number.
+        /// </summary>
+        public void ForgotPIN()
+        {
+            GallaBex.AppStart.ShowWaitProgress();
+            var service = GallaBex.AppInfo.GetWebService();
+            RestRequest request = new RestRequest("ForgotPIN", Method.GET);
+            request.AddParameter("b", StringUtils.Encrypt(this.toJSon()));
+            request.Timeout = 30000;
+            service.ExecuteAsync(request, (response) =>
+            {
+                GallaBex.AppStart.MyApplication.RunOnUiThread(() =>
+                {
+                    GallaBex.AppStart.HideWaitProgress();
+                    string error = response.StatusCode == System.Net.HttpStatusCode.OK
+                        ? Newtonsoft.Json.Linq.JObject.Parse(response.Content).Value<string>("ErrorMsg")
+                        : String.Format("Status Code {0}\r\n{1}", response.StatusCode, response.Content);
+                    GallaBex.AppStart.MyApplication.ShowAlert("Forgot PIN?", StringUtils.IsNullOrEmpty(error)
+                        ? String.Format("Your PIN has been sent by text message to {0}.", StringUtils.FormattedPhoneNumber(Phone)) : error, null, false);
+                });
+            });
         }
 
         public void GetFundingInfo()

@@ -37,7 +37,6 @@ namespace Android.App
         public IWindowManager WindowManager { get; } = new Manager();
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
         public string LocalClassName => GetType().Name;
-        public bool IsFinishing { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
@@ -66,7 +65,6 @@ namespace Android.App
 
         public void Finish()
         {
-            IsFinishing = true;
             DeviceHost.Current?.Finished(this);
         }
 

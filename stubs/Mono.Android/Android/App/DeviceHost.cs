@@ -71,6 +71,7 @@ namespace Android.App
         {
             Current?.Stop();
             ResourceTable.Load(launcher.Assembly);
+            Context.NewProcess();
             HttpTracker.Start();
             var h = Current = new DeviceHost(output);
             h.Invoke(() =>
@@ -114,7 +115,8 @@ namespace Android.App
         void Guard(Action a)
         {
             try { a(); }
-            catch (Exception e) when (!(e is Killed)) { Record("! " + Describe(e)); Console.Error.WriteLine(e); }
+            catch (Killed) { }
+            catch (Exception e) { Record("! " + Describe(e)); Console.Error.WriteLine(e); }
         }
 
         static string Describe(Exception e)
@@ -257,6 +259,7 @@ namespace Android.App
                 WaitIdle();
                 return result;
             }
+            catch (Killed) { return null; }
             catch (Exception e) { return "! " + Describe(e); }
         }
 
@@ -286,7 +289,9 @@ namespace Android.App
                     return null;
                 case "item":
                     var list = Touchable(args[0]) as AdapterView ?? throw new Fail(args[0] + " is no list");
-                    list.ClickItem(int.Parse(args[1]));
+                    int n = int.Parse(args[1]);
+                    if (n < 0 || n >= list.Rows.Count) throw new Fail(args[0] + " has " + list.Rows.Count + " rows");
+                    list.ClickItem(n);
                     return null;
                 case "button":
                     if (!(OpenDialogs.LastOrDefault() is AlertDialog top && top.Click(rest))) throw new Fail("no dialog button " + rest);

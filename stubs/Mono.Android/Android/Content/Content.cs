@@ -19,6 +19,9 @@ namespace Android.Content
             LayoutInflaterService = "layout_inflater";
         static readonly Dictionary<string, SharedPreferences> prefs = new Dictionary<string, SharedPreferences>();
 
+        // A new start of the app is a new process: preferences are read again from their files.
+        internal static void NewProcess() { lock (prefs) prefs.Clear(); }
+
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             switch (name)
@@ -86,6 +89,7 @@ namespace Android.Content
             var s = (Action ?? "") + (Data != null ? " " + Data : "") + (type != null ? " " + type : "")
                 + (component != null ? " component=" + component : "");
             foreach (var c in categories) s += " category=" + c;
+            if (flags != 0) s += " flags=" + flags;
             foreach (var k in Extras.KeySet()) s += " " + k + "=" + Describe(Extras.Get(k));
             return s;
         }
@@ -159,7 +163,8 @@ namespace Android.Content
                 var map = owner.values;
                 lock (map)
                 {
-                    foreach (var c in changes) map[c.Key] = c.Value;
+                    foreach (var c in changes)
+                        if (c.Value == null) map.Remove(c.Key); else map[c.Key] = c.Value;
                     var root = new XElement("map", map.Select(p => p.Value is bool b
                         ? new XElement("boolean", new XAttribute("name", p.Key), new XAttribute("value", b ? "true" : "false"))
                         : new XElement("string", new XAttribute("name", p.Key), p.Value)));
@@ -263,6 +268,5 @@ namespace Android.Content.Res
         internal static readonly Resources Instance = new Resources();
         public string GetString(int id) => ResourceTable.String(id);
         public Configuration Configuration { get; } = new Configuration();
-        public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics();
     }
 }

@@ -83,8 +83,6 @@ namespace Android.Graphics
             public int InSampleSize, OutWidth, OutHeight;
         }
 
-        public static Bitmap DecodeFile(string pathName) => DecodeStream(File.OpenRead(pathName), null, null);
-
         // Null when the data is no image, or when only the bounds were asked for.
         public static Bitmap DecodeStream(Stream s, Rect outPadding, Options opts)
         {

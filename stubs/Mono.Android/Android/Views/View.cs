@@ -244,8 +244,7 @@ namespace Android.Views
     public class Window : Java.Lang.Object
     {
         internal static readonly IBinder Token = new Binder();
-        public WindowManagerFlags Flags { get; private set; }
-        public void AddFlags(WindowManagerFlags flags) { Flags |= flags; }
+        public void AddFlags(WindowManagerFlags flags) { }
     }
 
     public interface IWindowManager { Display DefaultDisplay { get; } }
@@ -255,6 +254,5 @@ namespace Android.Views
         // The device is a landscape tablet; an activity that asks for portrait turns it a quarter.
         internal static int Rotation => DeviceHost.Current?.Activity?.RequestedOrientation == Content.PM.ScreenOrientation.Portrait ? 1 : 0;
         public int Orientation => Rotation;
-        public void GetMetrics(DisplayMetrics outMetrics) => outMetrics.SetToDefaults();
     }
 }

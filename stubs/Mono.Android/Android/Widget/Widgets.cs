@@ -31,14 +31,12 @@ namespace Android.Widget
             set
             {
                 var old = text;
-                value ??= "";
-                foreach (var w in watchers.ToList()) w.BeforeTextChanged(new Editable(old), 0, old.Length, value.Length);
-                text = value;
-                foreach (var w in watchers.ToList()) w.OnTextChanged(new Editable(value), 0, old.Length, value.Length);
-                TextChanged?.Invoke(this, new TextChangedEventArgs(new Editable(value), 0, old.Length, value.Length));
-                var editable = new Editable(value);
-                foreach (var w in watchers.ToList()) w.AfterTextChanged(editable);
-                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
+                var e = new Editable(text = value ?? "");
+                foreach (var w in watchers.ToList()) w.BeforeTextChanged(new Editable(old), 0, old.Length, text.Length);
+                foreach (var w in watchers.ToList()) w.OnTextChanged(e, 0, old.Length, text.Length);
+                TextChanged?.Invoke(this, new TextChangedEventArgs(e, 0, old.Length, text.Length));
+                foreach (var w in watchers.ToList()) w.AfterTextChanged(e);
+                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(e));
             }
         }
 
@@ -52,24 +50,11 @@ namespace Android.Widget
         public void SetTextColor(Color color) { }
         public void SetShadowLayer(float radius, float dx, float dy, Color color) { }
 
-        static readonly Dictionary<string, InputTypes> inputTypes = new Dictionary<string, InputTypes>
-        {
-            ["text"] = InputTypes.ClassText, ["number"] = InputTypes.ClassNumber, ["phone"] = InputTypes.ClassPhone,
-            ["textPassword"] = InputTypes.ClassText | InputTypes.TextVariationPassword,
-            ["numberPassword"] = InputTypes.ClassNumber | InputTypes.NumberVariationPassword,
-            ["numberDecimal"] = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal,
-            ["textCapCharacters"] = InputTypes.ClassText | InputTypes.TextFlagCapCharacters,
-            ["textEmailAddress"] = InputTypes.ClassText | InputTypes.TextVariationEmailAddress,
-            ["textPersonName"] = InputTypes.ClassText | InputTypes.TextVariationPersonName,
-        };
-
         internal override void Apply(XElement e)
         {
             base.Apply(e);
             text = ResourceTable.Text(Attr(e, "text")) ?? "";
             Hint = ResourceTable.Text(Attr(e, "hint"));
-            foreach (var t in (Attr(e, "inputType") ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries))
-                InputType |= inputTypes.TryGetValue(t, out var v) ? v : 0;
         }
 
         internal override string Describe()
@@ -197,7 +182,6 @@ namespace Android.Widget
         internal void ClickItem(int n)
         {
             var r = Rows;
-            if (n < 0 || n >= r.Count) throw new ArgumentOutOfRangeException(nameof(n), "the list has " + r.Count + " rows");
             if (r[n].HasClick) { if (r[n].Enabled) r[n].PerformClick(); return; }
             ItemClick?.Invoke(this, new ItemClickEventArgs(this, r[n], n, adapter.GetItemId(n)));
         }

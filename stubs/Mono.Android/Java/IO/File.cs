@@ -8,8 +8,6 @@ namespace Java.IO
     {
         public File(string pathname) { Path = pathname; }
         public string Path { get; }
-        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
 
         public bool Mkdirs()
         {

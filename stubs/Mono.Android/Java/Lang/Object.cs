@@ -5,7 +5,7 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-    public class Object : IJavaObject, IDisposable
+    public partial class Object : IJavaObject, IDisposable
     {
         // A plain managed object (an app class made with new) is its own Java object: it gets a handle now.
         public Object() { Handle = JavaSide.NewPeerHandle(this); }

@@ -67,13 +67,13 @@ namespace GallaBex.Forms
         void imageView1_Click(object c, EventArgs e)
         {
             //let them take a payment at the end of the trip.
-            AppInfo.CurrentStep = AppStep.ChargeYourRide;
+            AppInfo.CurrentStep = AppStep.Fare;
             AppStart.DisplayStep();
         }
 
         void btnFlatRate_Click(object c, EventArgs e)
         {
-			AppInfo.CurrentStep = AppStep.Fare;
+			AppInfo.CurrentStep = AppStep.FlatRate;
             AppStart.DisplayStep();
         }
 

@@ -70,6 +70,8 @@ namespace Android.App
         public static DeviceHost Start(Type launcher, IDictionary<string, string> extras = null, TextWriter output = null)
         {
             Current?.Stop();
+            // The device's locale.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
             ResourceTable.Load(launcher.Assembly);
             Context.NewProcess();
             HttpTracker.Start();

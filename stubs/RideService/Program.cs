@@ -55,6 +55,7 @@ app.MapMethods("/{name}", new[] { "GET", "POST" }, async (string name, HttpReque
     if (req == null) return Results.BadRequest("No encrypted request in b (or data, myobjectDto, body)");
     lock (s)
     {
+        s.Refresh();
         var o = f(req);
         if (o == null) { h.HttpContext.Abort(); return Results.Empty; }
         return Results.Text(JsonSerializer.Serialize(o, Store.Opt), "application/json");
@@ -155,6 +156,17 @@ class Store
         drivers = Load<Driver>("drivers"); charges = Load<Charge>("charges"); vouchers = Load<Voucher>("vouchers");
         payCards = Load<PayCard>("paycards"); testCards = Load<TestCard>("testcards"); places = Load<Place>("places");
         foreach (var c in charges.Where(c => c.Date == default)) { c.Date = DateTime.Now.AddHours(-c.HoursAgo); c.HoursAgo = 0; }
+    }
+
+    // The office edits drivers.json while the service runs (e.g. deactivates a driver): a changed
+    // file is read again before the next request.
+    DateTime driversStamp;
+    public void Refresh()
+    {
+        var f = Path.Combine(Dir, "drivers.json");
+        if (!File.Exists(f) || File.GetLastWriteTimeUtc(f) == driversStamp) return;
+        drivers = Load<Driver>("drivers");
+        driversStamp = File.GetLastWriteTimeUtc(f);
     }
 
     List<T> Load<T>(string name)

@@ -449,7 +449,7 @@ class Store
 
     public object Autocomplete(string input, string location)
     {
-        var words = (input ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var words = (input ?? "").ToLowerInvariant().Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
         var hits = places.Where(p => words.Length > 0 && words.All(w => $"{p.Name} {p.Address} {p.City}".ToLowerInvariant().Contains(w)));
         if (LatLng(location) is (double lat, double lng)) hits = hits.OrderBy(p => Meters(lat, lng, p.Lat, p.Lng));
         var predictions = hits.Take(5).Select(p =>

@@ -84,6 +84,9 @@ namespace GallaBex.Tests
             AppInfo.MyTempDataFile = Path.Combine(sd, "TempDataFile");
             AppInfo.MyStoreForwardFile = Path.Combine(sd, "StoreForwardFile");
             AppStart.MyDriverInfo = new DriverInfo();
+            // The last test's step and profile refresh timer must not reach this one.
+            ((System.Timers.Timer)typeof(AppInfo).GetField("mTimerLatestDriverInfo", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))?.Stop();
+            AppInfo.CurrentStep = AppStep.NoAction;
             AppInfo.PreviousStepList.Clear();
             AppInfo.ForceReturnToStep = AppStep.NoAction;
             AppInfo.UpdatingDriverProfile = false;

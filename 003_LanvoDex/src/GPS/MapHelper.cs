@@ -26,11 +26,12 @@ namespace LanvoDex.GPS
             get { return BaseUrl + "maps/api/place/autocomplete/json?input={0}&location={1},{2}&radius={3}&key={4}"; }
         }
 
+        // Callers block on Result, some on the UI thread: the rest must not wait for that thread.
         static async Task<T> GetAsync<T>(string pPath)
         {
             using (HttpClient lClient = new HttpClient())
             {
-                return JsonConvert.DeserializeObject<T>(await lClient.GetStringAsync(BaseUrl + pPath));
+                return JsonConvert.DeserializeObject<T>(await lClient.GetStringAsync(BaseUrl + pPath).ConfigureAwait(false));
             }
         }
 

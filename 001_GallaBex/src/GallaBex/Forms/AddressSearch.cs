@@ -95,8 +95,8 @@ namespace GallaBex.Forms
 			// order.
 			GooglePlacesItem place = Places[e.Position];
 			GallaBex.AppStart.HideKeyboard(txtSearch);
-			// DrivingDirectionsList reads this static reference once it is shown.
-			SelectedPlaceReference = place.Prediction.reference;
+			// DrivingDirectionsList reads the reference as the destination's Placeid once it is shown.
+			SelectedPlaceReference = GallaBex.AppInfo.DestinationAddress.Placeid = place.Prediction.reference;
 			new GallaBex.Forms.DrivingDirectionsList().Show();
 		}
 

@@ -50,7 +50,7 @@ namespace GallaBex.Forms
 			{
 				// The format is picked from the digits after the '.' in the fee's default ToString
 				// text.
-				tvDriverFee.Text = string.Format(tvDriverFee.Text, (Convert.ToInt32(AppStart.MyDriverInfo.SelfRedemptionFee.ToString().Split('.').Last()) == 0) ? ("$" + AppStart.MyDriverInfo.SelfRedemptionFee.ToString("#,##0.#0;($#,##0.#0);Zero")) : AppStart.MyDriverInfo.SelfRedemptionFee.ToString("$#,##0;($#,##0);Zero"));
+				tvDriverFee.Text = string.Format(tvDriverFee.Text, (Convert.ToInt32(AppStart.MyDriverInfo.SelfRedemptionFee.ToString().Split('.').Last()) != 0) ? ("$" + AppStart.MyDriverInfo.SelfRedemptionFee.ToString("#,##0.#0;($#,##0.#0);Zero")) : AppStart.MyDriverInfo.SelfRedemptionFee.ToString("$#,##0;($#,##0);Zero"));
 			}
 			else
 			{

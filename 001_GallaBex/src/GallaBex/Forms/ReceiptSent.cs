@@ -72,7 +72,7 @@ namespace GallaBex.Forms
                 {
                     //close the screen.
                     AppInfo.CurrentStep = AppStep.NoRide;    
-                    AppStart.DisplayStep();
+                    AppStart.MyApplication.RunOnUiThread(AppStart.DisplayStep);
                 }
 
                 // Stops after the first tick, making the timer a one-shot; exceptions are

@@ -39,7 +39,7 @@ namespace GallaBex.Utils
                 string[] ficheros = file.List();
 
                 fileName = FILE_GALLABEX_PACKAGE;
-                directory += "download/";
+                directory += "/";
                 int i = 0;
                 do
                 {

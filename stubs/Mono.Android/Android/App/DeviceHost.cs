@@ -50,6 +50,7 @@ namespace Android.App
         public Activity Activity { get; private set; }
         public List<string> Events { get; } = new List<string>();
         public string NextPhoto { get; set; }
+        public bool HasCamera { get; set; } = true; // a tester can take the camera away
         public bool Ended { get; private set; }
         internal View Focus { get; private set; }
         internal bool OnUiThread => Thread.CurrentThread == ui;

@@ -237,7 +237,7 @@ namespace Android.Content.PM
             }
         }
 
-        public bool HasSystemFeature(string name) => name == FeatureCamera;
+        public bool HasSystemFeature(string name) => name == FeatureCamera && DeviceHost.Current?.HasCamera != false;
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {

@@ -24,8 +24,6 @@ namespace GallaBex.Tests
         public void SearchListsPlacesAndTheChosenOnesDirectionsRefreshAsThePositionMoves()
         {
             using var d = new Device().Start();
-            // The step the last test ended on is still in the history: Back would unwind to it.
-            AppInfo.PreviousStepList.Clear();
             d.ToLogin();
             d.Sees("lblDriver TextView", "type txtPhone 2015550101", "type txtPIN 1111", "tap btnSubmit");
             d.Run("gps 40.7350 -74.1700", "longtap imgLogoWhite", "item gridMenuButtons 3");

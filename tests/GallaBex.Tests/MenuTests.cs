@@ -14,9 +14,6 @@ namespace GallaBex.Tests
     {
         readonly Device d = new Device().Start();
 
-        // The step the last test ended on is still in the history: Back would unwind to it.
-        public MenuTests() => AppInfo.PreviousStepList.Clear();
-
         public void Dispose() => d.Dispose();
 
         static string Html(string text) => "webview2 WebView html=\"" + text + "\"";

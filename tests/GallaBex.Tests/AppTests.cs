@@ -129,6 +129,15 @@ namespace GallaBex.Tests
             return Run(c.ToArray());
         }
 
+        public static string Html(string text) => "webview2 WebView html=\"" + text + "\"";
+
+        // Logs in from the login screen and waits for the text (the idle screen by default).
+        public string Login(string cell = "2015550101", string pin = "1111", string expect = "lblDriver TextView")
+        {
+            ToLogin();
+            return Sees(expect, "type txtPhone " + cell, "type txtPIN " + pin, "tap btnSubmit");
+        }
+
         // Tablet phone and vehicle already given, as after the first start.
         public string ToLogin()
         {
@@ -154,19 +163,17 @@ namespace GallaBex.Tests
     [Collection("CardReader")]
     public class AppTests
     {
-        static string Html(string text) => "webview2 WebView html=\"" + text + "\"";
-
         [Fact]
         public void FirstStartAsksTabletPhoneThenVehicleThenShowsLogin()
         {
             using var d = new Device().Start();
             Assert.Contains("title: Enter This Tablet's Phone Number", d.Run());
-            Assert.Contains(Html("Please enter this tablet's phone number."), d.Run("tap btnNext"));
+            Assert.Contains(Device.Html("Please enter this tablet's phone number."), d.Run("tap btnNext"));
             d.Run("tap imgOkButton");
-            Assert.Contains(Html("The phone number must have 10 digits."), d.Keys("201555019", "tap btnNext"));
+            Assert.Contains(Device.Html("The phone number must have 10 digits."), d.Keys("201555019", "tap btnNext"));
             d.Run("tap imgOkButton");
             Assert.Contains("title: Enter Vehicle Number", d.Keys("2015550199", "tap btnNext"));
-            Assert.Contains(Html("Please Enter Vehicle Number."), d.Run("tap btnNext"));
+            Assert.Contains(Device.Html("Please Enter Vehicle Number."), d.Run("tap btnNext"));
             d.Run("tap imgOkButton");
             Assert.Contains("lblTitle TextView \"Driver Login\"", d.Keys("12", "tap btnNext"));
 
@@ -253,7 +260,7 @@ namespace GallaBex.Tests
         {
             using var d = new Device(false).Start();
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.KioskVoucher; AppStart.DisplayStep(); });
-            Assert.Contains(Html("Please enter a valid entry"), d.Run("type txtValue AB-123", "tap btnOk"));
+            Assert.Contains(Device.Html("Please enter a valid entry"), d.Run("type txtValue AB-123", "tap btnOk"));
             Assert.Equal(AppStep.KioskVoucher, AppInfo.CurrentStep);
         }
     }

@@ -18,14 +18,6 @@ namespace GallaBex.Tests
 
         public void Dispose() => d.Dispose();
 
-        static string Html(string text) => "webview2 WebView html=\"" + text + "\"";
-
-        void Login(string cell = "2015550101", string pin = "1111")
-        {
-            d.ToLogin();
-            d.Sees("lblDriver TextView", "type txtPhone " + cell, "type txtPIN " + pin, "tap btnSubmit");
-        }
-
         // From idle: a metered fare (in cents), no tolls, the first tip button, the total confirmed.
         void ToCard(string fare)
         {
@@ -55,7 +47,7 @@ namespace GallaBex.Tests
         [Fact]
         public void MeteredFareWithTipFeeAndSignatureIsApprovedThenOkReturnsToIdle()
         {
-            Login();
+            d.Login();
             ToCard("2500");
             Card("4242424242424242");
             var s = d.Run("tap btnMasterNext");
@@ -69,7 +61,7 @@ namespace GallaBex.Tests
         [Fact]
         public void DeclinedCardShowsReasonAndTryAgainReturnsToCvv()
         {
-            Login();
+            d.Login();
             ToCard("500");
             Card("4000000000000002");
             d.Sees("lblReason TextView \"Insufficient funds.\"");
@@ -80,7 +72,7 @@ namespace GallaBex.Tests
         [Fact]
         public void EachEntryCheckShowsItsMessageAndKeepsTheStep()
         {
-            Login();
+            d.Login();
             var checks = new List<(AppStep, string, string)>
             {
                 (AppStep.Fare, "", MyConstants.FareIsMissing),
@@ -94,7 +86,7 @@ namespace GallaBex.Tests
             };
             foreach (var (step, keys, message) in checks)
             {
-                Assert.Contains(Html(message), Step(step, keys));
+                Assert.Contains(Device.Html(message), Step(step, keys));
                 Assert.Equal(step, AppInfo.CurrentStep);
             }
             Step(AppStep.Fare, "2500");
@@ -105,11 +97,11 @@ namespace GallaBex.Tests
             // The CVV has 4 digits for the Amex prefix (15-digit numbers), 3 otherwise.
             Step(AppStep.CardNumber, "378282246310005");
             Assert.Equal(AppStep.CardExpiry, AppInfo.CurrentStep);
-            Assert.Contains(Html(MyConstants.InvalidAmexCVVLength), Step(AppStep.CardCVV, "123"));
+            Assert.Contains(Device.Html(MyConstants.InvalidAmexCVVLength), Step(AppStep.CardCVV, "123"));
             Step(AppStep.CardCVV, "1234");
             Assert.Equal(AppStep.Signature, AppInfo.CurrentStep);
             Step(AppStep.CardNumber, "4242424242424242");
-            Assert.Contains(Html(MyConstants.InvalidCVVLength), Step(AppStep.CardCVV, "12"));
+            Assert.Contains(Device.Html(MyConstants.InvalidCVVLength), Step(AppStep.CardCVV, "12"));
             Assert.Equal(AppStep.CardCVV, AppInfo.CurrentStep);
         }
 
@@ -136,7 +128,7 @@ namespace GallaBex.Tests
         [InlineData(10, 5, "btnTip3", "image=tip4dollar", 4)] // a fare of 10 or less: dollar amounts
         public void TipButtonsGivePercentOverTenDollarsElseDollarAmounts(decimal fare, decimal tolls, string button, string icon, decimal tip)
         {
-            Login();
+            d.Login();
             d.Host.Invoke(() =>
             {
                 AppStart.ChargeInfo.Fare = fare;
@@ -155,12 +147,12 @@ namespace GallaBex.Tests
         [Fact]
         public void ReceiptByTextAndEMailAfterItsChecksThenSentScreenBackToIdle()
         {
-            Login();
+            d.Login();
             ToCard("500");
             Card("4242424242424242");
             d.Sees("APPROVED");
             d.Run("tap btnSMS");
-            Assert.Contains(Html(MyConstants.InvalidReceiptPhone), d.Keys("201555", "tap btnNext"));
+            Assert.Contains(Device.Html(MyConstants.InvalidReceiptPhone), d.Keys("201555", "tap btnNext"));
             d.Run("tap imgOkButton");
             d.Keys("2015550142");
             d.Sees("lblSent TextView \"Receipt Sent\"", "tap btnNext");
@@ -168,7 +160,7 @@ namespace GallaBex.Tests
             d.Sees("buttonFlatRate", "tap imgOkButton");
 
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.ChargeApproved; AppStart.DisplayStep(); });
-            Assert.Contains(Html(MyConstants.InvalidReceiptEMail), d.Run("tap btnEmail", "type txtValue rider@example", "tap btnOk"));
+            Assert.Contains(Device.Html(MyConstants.InvalidReceiptEMail), d.Run("tap btnEmail", "type txtValue rider@example", "tap btnOk"));
             d.Run("tap imgOkButton");
             d.Run("type txtValue rider@example.com", "tap btnOk");
             Assert.True(Printed("[email] rider@example.com: Receipt "), "no e-mail receipt");
@@ -180,7 +172,7 @@ namespace GallaBex.Tests
         [Fact]
         public void TestCardShowsDemonstrationNoticesThenApprovalTimesOutToIdle()
         {
-            Login();
+            d.Login();
             ToCard("500");
             Card("4111111111111111");
             d.Sees("lblApproved TextView \"TEST CARD APPROVED\"");
@@ -196,7 +188,7 @@ namespace GallaBex.Tests
         [Fact]
         public void UnreachableChargeIsStoredForADriverAllowedElseDeclined()
         {
-            Login("2015550105", "5555");
+            d.Login("2015550105", "5555");
             ToCard("500");
             Card("4000000000000119");
             var s = d.Sees("lblApproved TextView \"STORED AND APPROVED\"");
@@ -208,7 +200,7 @@ namespace GallaBex.Tests
             d.Sees("buttonFlatRate", "tap btnOK");
 
             d.Start();
-            Login();
+            d.Login();
             ToCard("500");
             Card("4000000000000119");
             d.Sees("lblTitle TextView \"Charge Declined\"");

@@ -24,8 +24,7 @@ namespace GallaBex.Tests
         public void SearchListsPlacesAndTheChosenOnesDirectionsRefreshAsThePositionMoves()
         {
             using var d = new Device().Start();
-            d.ToLogin();
-            d.Sees("lblDriver TextView", "type txtPhone 2015550101", "type txtPIN 1111", "tap btnSubmit");
+            d.Login();
             d.Run("gps 40.7350 -74.1700", "longtap imgLogoWhite", "item gridMenuButtons 3");
             Assert.Equal(AppStep.EnterDestination, AppInfo.CurrentStep);
             d.Sees("#1 lvLine1 TextView \"Newark Penn Station, 1 Raymond Plaza W, Newark, NJ, US\"", "type txtSearch newark");

@@ -14,41 +14,33 @@ namespace GallaBex.Tests
 
         public void Dispose() => d.Dispose();
 
-        static string Html(string text) => "webview2 WebView html=\"" + text + "\"";
-
-        string Login(string cell, string pin, string expect)
-        {
-            d.ToLogin();
-            return d.Sees(expect, "type txtPhone " + cell, "type txtPIN " + pin, "tap btnSubmit");
-        }
-
         JsonNode Driver(string dir, long id) =>
             JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "drivers.json"))).AsArray().First(n => (long)n["DriverID"] == id);
 
         [Fact]
         public void DriverLogsInToIdleScreen()
         {
-            Assert.Contains("buttonFlatRate", Login("2015550101", "1111", "lblDriver TextView \"Ana Ruiz (1001)\""));
+            Assert.Contains("buttonFlatRate", d.Login("2015550101", "1111", "lblDriver TextView \"Ana Ruiz (1001)\""));
             Assert.Equal(AppStep.NoRide, AppInfo.CurrentStep);
         }
 
         [Fact]
         public void LoginRejectsBadCellEmptyPinAndWrongPin()
         {
-            Login("8015550101", "1111", "txtPhone EditText \"8015550101\" error=\"Invalid Phone Number\"");
+            d.Login("8015550101", "1111", "txtPhone EditText \"8015550101\" error=\"Invalid Phone Number\"");
             d.ToLogin();
             Assert.Contains("txtPIN EditText \"\" error=\"Enter your PIN\"", d.Run("type txtPhone 2015550101", "tap btnSubmit"));
-            Login("2015550101", "9999", Html("Invalid PIN."));
+            d.Login("2015550101", "9999", Device.Html("Invalid PIN."));
             Assert.Equal(AppStep.Login, AppInfo.CurrentStep);
         }
 
         [Fact]
         public void FrozenAndInactiveAccountsAreToldSoAndStayAtLogin()
         {
-            var s = Login("2015550102", "2222", "tvTitle TextView \"RegisteredInDifferentApp\"");
+            var s = d.Login("2015550102", "2222", "tvTitle TextView \"RegisteredInDifferentApp\"");
             Assert.Contains("DriverID: 1002", s);
             Assert.Equal(AppStep.Login, AppInfo.CurrentStep);
-            s = Login("2015550103", "3333", "tvTitle TextView \"DeactivatedCaption\"");
+            s = d.Login("2015550103", "3333", "tvTitle TextView \"DeactivatedCaption\"");
             Assert.Contains("DriverID: 1003", s);
             Assert.Equal(AppStep.Login, AppInfo.CurrentStep);
         }
@@ -58,7 +50,7 @@ namespace GallaBex.Tests
         [InlineData("btnElizabeth", "Elizabeth")]
         public void DriverAskedForWorkingCityChoosesItThenIdles(string button, string city)
         {
-            Login("2015550104", "4444", "lblMsg TextView \"Select your working city\"");
+            d.Login("2015550104", "4444", "lblMsg TextView \"Select your working city\"");
             d.Sees("lblDriver TextView \"Dee Patel (1004)\"", "tap " + button);
             Assert.Equal(AppStep.NoRide, AppInfo.CurrentStep);
             Assert.Equal(city, (string)Driver(d.Server.Data, 1004)["WorkCity"]);
@@ -86,7 +78,7 @@ namespace GallaBex.Tests
         [Fact]
         public void EndShiftFromSettingsSignsOutToLogin()
         {
-            Login("2015550101", "1111", "lblDriver TextView");
+            d.Login("2015550101", "1111", "lblDriver TextView");
             Assert.Contains("#5 - Button \"End Shift\"", d.Run("longtap imgLogoWhite"));
             Assert.Contains("lblTitle TextView \"Driver Login\"", d.Run("item gridMenuButtons 5"));
             Assert.Equal(AppStep.Login, AppInfo.CurrentStep);
@@ -96,7 +88,7 @@ namespace GallaBex.Tests
         [Fact]
         public void ProfileRefreshOfASuspendedDriverShowsAccountSuspended()
         {
-            Login("2015550101", "1111", "lblDriver TextView");
+            d.Login("2015550101", "1111", "lblDriver TextView");
             // The server reads its data once: a second one, on a copy where the driver is inactive.
             var copy = Path.Combine(d.Dir, "service2");
             Directory.CreateDirectory(copy);

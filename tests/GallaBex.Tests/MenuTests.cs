@@ -16,14 +16,6 @@ namespace GallaBex.Tests
 
         public void Dispose() => d.Dispose();
 
-        static string Html(string text) => "webview2 WebView html=\"" + text + "\"";
-
-        string Login(string cell, string pin, string expect)
-        {
-            d.ToLogin();
-            return d.Sees(expect, "type txtPhone " + cell, "type txtPIN " + pin, "tap btnSubmit");
-        }
-
         // From the idle screen: the settings menu's item, then the password dialog.
         string Unlock(int item, string password) => d.Run("longtap imgLogoWhite", "item gridMenuButtons " + item, "type addressField " + password, "button OK");
 
@@ -34,7 +26,7 @@ namespace GallaBex.Tests
         [Fact]
         public void ChargeCustomersBehindPinShowTheMonthsTransactionsAndReturnToTheMenu()
         {
-            Login("2015550101", "1111", "lblDriver TextView");
+            d.Login("2015550101", "1111", "lblDriver TextView");
             Assert.Contains("dialog \"Unlock Failed\" \"The Password is Incorrect.\"", Unlock(0, "1112"));
             d.Run("button OK", "tap btnBack");
             Assert.Contains("btnThisMonth Button", Unlock(0, "1111"));
@@ -44,13 +36,13 @@ namespace GallaBex.Tests
             Assert.Contains("btnLastMonth Button", d.Run("tap btnSubmitForm"));
 
             AppInfo.REST_URL = AppInfo.REST_URL_TEST = "http://127.0.0.1:9/";
-            d.Sees(Html("Detected_problem_with_RestAPI"), "tap btnThisMonth");
+            d.Sees(Device.Html("Detected_problem_with_RestAPI"), "tap btnThisMonth");
         }
 
         [Fact]
         public void DriverTrainingShowsTheGuideAndBackReturns()
         {
-            Login("2015550101", "1111", "lblDriver TextView");
+            d.Login("2015550101", "1111", "lblDriver TextView");
             Assert.Contains("webViewTXT WebView url=" + AppInfo.ELROTIX_TABLET_GUIDE, d.Run("longtap imgLogoWhite", "item gridMenuButtons 2"));
             Assert.Contains("gridMenuButtons GridView", d.Run("tap btnSubmitForm"));
             Assert.Equal(AppStep.Configuration, AppInfo.CurrentStep);
@@ -59,7 +51,7 @@ namespace GallaBex.Tests
         [Fact]
         public void AdminSavesCarNumberOpensWiFiUpdatesChoosesCityAndQuits()
         {
-            Login("2015550101", "1111", "lblDriver TextView");
+            d.Login("2015550101", "1111", "lblDriver TextView");
             Assert.Contains("dialog \"Unlock Failed\" \"The Password is Incorrect.\"", Unlock(4, "1234"));
             d.Run("button OK", "tap btnBack");
             Assert.Contains("GetSettings_BtnCarNumber", Unlock(4, "9876"));
@@ -94,7 +86,7 @@ namespace GallaBex.Tests
         [Fact]
         public void NewerVersionOffersTheDownloadWhichInstallsIt()
         {
-            Login("2015550108", "8888", Html("A new version of the app is available. Download it now?"));
+            d.Login("2015550108", "8888", Device.Html("A new version of the app is available. Download it now?"));
             d.Run("tap imgYesButton");
             Event("[activity] android.intent.action.VIEW file:///sdcard/Download/GallaBex/");
         }
@@ -102,7 +94,7 @@ namespace GallaBex.Tests
         [Fact]
         public void UnsupportedVersionForcesTheDownloadOfTheServersPackage()
         {
-            Login("2015550109", "9999", Html("This version of the app is no longer supported. Please download the new version."));
+            d.Login("2015550109", "9999", Device.Html("This version of the app is no longer supported. Please download the new version."));
             Assert.Equal(AppStep.DownLoadNewVersion, AppInfo.CurrentStep);
             d.Run("tap imgOkButton");
             Event("[activity] android.intent.action.VIEW file:///sdcard/Download/GallaBex/");
@@ -120,7 +112,7 @@ namespace GallaBex.Tests
         [InlineData(0.0, 1.1, "no longer supported")]
         public void IdleScreenComparesTheInstalledVersion(double android, double min, string expect)
         {
-            Login("2015550101", "1111", "lblDriver TextView");
+            d.Login("2015550101", "1111", "lblDriver TextView");
             d.Host.Invoke(() =>
             {
                 AppStart.MyDriverInfo.AndroidAppVersion = android;

@@ -30,12 +30,6 @@ namespace GallaBex.Tests
 
         static string Row(string title, string value) => "text TextView \"" + title + "\"\n      value TextView \"" + value + "\"";
 
-        void Login()
-        {
-            d.ToLogin();
-            d.Sees("lblDriver TextView", "type txtPhone 2015550107", "type txtPIN 7777", "tap btnSubmit");
-        }
-
         // Settings menu row N, behind the driver PIN.
         string Menu(int n, string expect)
         {
@@ -48,7 +42,7 @@ namespace GallaBex.Tests
         [Fact]
         public void SelfRedemptionFundsTheVouchersLessTheSameDayFeeOnceAMinute()
         {
-            Login();
+            d.Login("2015550107", "7777");
             var s = Menu(4, "lblMessage TextView \"Pay Card Self-Redemption\"");
             Assert.Contains("tvMessage2 TextView \"Vouchers available for payment: 5\"", s);
             Assert.Contains("tvDriverFee TextView \"Same-day fee per voucher: $1.50\"", s);
@@ -67,7 +61,7 @@ namespace GallaBex.Tests
         [Fact]
         public void DelayedFundingHasNoFeeThenNoOneIsAvailable()
         {
-            Login();
+            d.Login("2015550107", "7777");
             var s = Menu(5, "tvMessageDelayed TextView \"Vouchers of the last 48 hours are funded later.\"");
             Assert.Contains("tvDriverFee TextView invisible", s);
             s = d.Run("tap btnOk").Replace("\r", "");
@@ -113,7 +107,7 @@ namespace GallaBex.Tests
         [Fact]
         public void PayCardQrCodeDecodesToTheDriversIdsAndBackReturnsToTheMenu()
         {
-            Login();
+            d.Login("2015550107", "7777");
             Menu(6, "imgBarcode ImageView bitmap=200x200");
             var view = d.Host.Activity.FindViewById<ImageView>(Resource.Id.imgBarcode);
             var bitmap = (Android.Graphics.Bitmap)typeof(ImageView).GetField("bitmap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);

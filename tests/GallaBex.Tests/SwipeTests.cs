@@ -29,8 +29,7 @@ namespace GallaBex.Tests
             if (!loggedIn)
             {
                 loggedIn = true;
-                d.ToLogin();
-                d.Sees("lblDriver TextView", "type txtPhone 2015550101", "type txtPIN 1111", "tap btnSubmit");
+                d.Login();
             }
             if (plug) CardReaderDevice.Plug();
             d.Run("tap imageView1");

@@ -22,12 +22,6 @@ namespace GallaBex.Tests
 
         JsonNode Data(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(d.Server.Data, file)));
 
-        void Login(string cell, string pin)
-        {
-            d.ToLogin();
-            d.Sees("lblDriver TextView", "type txtPhone " + cell, "type txtPIN " + pin, "tap btnSubmit");
-        }
-
         void Show(AppStep step) => d.Host.Invoke(() =>
         {
             AppStart.ChargeInfo = new ChargeInfo(AppStart.MyDriverInfo);
@@ -48,7 +42,7 @@ namespace GallaBex.Tests
         [Fact]
         public void KioskVoucherIsValidatedThenItsFlatRateChargedWithoutTip()
         {
-            Login("2015550106", "6666");
+            d.Login("2015550106", "6666");
             d.Run("longtap imgLogoWhite", "item gridMenuButtons 1", "type txtValue 123456", "tap btnOk");
             d.Sees("title: Enter Voucher Flat Rate Fare", Keys("4444"));
             var s = d.Run(Keys("2500"));
@@ -79,7 +73,7 @@ namespace GallaBex.Tests
         [Fact]
         public void BankInfoIsSavedWithTheCheckPhotoThenPayoutMessageThenMenu()
         {
-            Login("2015550106", "6666");
+            d.Login("2015550106", "6666");
             d.Run("longtap imgLogoWhite", "item gridMenuButtons 2");
             Assert.Contains("dialog \"Change Bank Routing Info\"", d.Run());
             d.Run("button OK", "type addressField 6666", "button OK");

@@ -273,6 +273,16 @@ namespace GallaBex
             return new RestClient(lURL);
         }
 
+        /// <summary>
+        /// The ErrorMsg of a service's answer, or the status of a request that got none.
+        /// </summary>
+        public static string ServiceError(IRestResponse pResponse)
+        {
+            return pResponse.StatusCode == System.Net.HttpStatusCode.OK
+                ? Newtonsoft.Json.Linq.JObject.Parse(pResponse.Content).Value<string>("ErrorMsg")
+                : String.Format("Status Code {0}\r\n{1}", pResponse.StatusCode, pResponse.Content);
+        }
+
         internal static void ProcessDriverInfo()
         {
             var lDriverInfo = AppStart.MyDriverInfo;

@@ -39,9 +39,7 @@ namespace GallaBex.Utils
                 AppStart.MyApplication.RunOnUiThread(() =>
                 {
                     AppStart.HidePleaseWait();
-                    string lError = response.StatusCode == System.Net.HttpStatusCode.OK
-                        ? Newtonsoft.Json.Linq.JObject.Parse(response.Content).Value<string>("ErrorMsg")
-                        : String.Format("Status Code {0}\r\n{1}", response.StatusCode, response.Content);
+                    string lError = AppInfo.ServiceError(response);
                     if (!StringUtils.IsNullOrEmpty(lError))
                     {
                         new MessageForm(MyConstants.BankDepositCaption, lError).Show();

@@ -250,9 +250,7 @@ namespace MobileTransWebAPI.Models
                 GallaBex.AppStart.MyApplication.RunOnUiThread(() =>
                 {
                     GallaBex.AppStart.HideWaitProgress();
-                    string error = response.StatusCode == System.Net.HttpStatusCode.OK
-                        ? Newtonsoft.Json.Linq.JObject.Parse(response.Content).Value<string>("ErrorMsg")
-                        : String.Format("Status Code {0}\r\n{1}", response.StatusCode, response.Content);
+                    string error = GallaBex.AppInfo.ServiceError(response);
                     GallaBex.AppStart.MyApplication.ShowAlert("Forgot PIN?", StringUtils.IsNullOrEmpty(error)
                         ? String.Format("Your PIN has been sent by text message to {0}.", StringUtils.FormattedPhoneNumber(Phone)) : error, null, false);
                 });

@@ -22,9 +22,7 @@ namespace MobileTransWebAPI.Models
             request.Timeout = 30000;
             GallaBex.AppInfo.GetWebService().ExecuteAsync(request, (response) =>
             {
-                string error = response.StatusCode == System.Net.HttpStatusCode.OK
-                    ? Newtonsoft.Json.Linq.JObject.Parse(response.Content).Value<string>("ErrorMsg")
-                    : String.Format("Status Code {0}\r\n{1}", response.StatusCode, response.Content);
+                string error = GallaBex.AppInfo.ServiceError(response);
                 if (!StringUtils.IsNullOrEmpty(error))
                 {
                     GallaBex.AppStart.MyApplication.RunOnUiThread(() => new GallaBex.Forms.MessageForm("Receipt", error).Show());

@@ -18,15 +18,19 @@ namespace GallaBex.Tests
 
         public void Dispose() => d.Dispose();
 
-        // From idle: a metered fare (in cents), no tolls, the first tip button, the total confirmed.
-        void ToCard(string fare)
+        // From idle: a metered fare (in cents), no tolls, the first tip button, the total confirmed;
+        // answers the Confirm Total screen.
+        string ToCard(string fare)
         {
             d.Run("tap imageView1");
             d.Keys(fare, "tap btnNext");
             d.Run("tap btnNext", "tap btnTip1");
-            d.Sees("btnCharge Button");
+            var s = d.Sees("btnCharge Button");
             d.Run("tap btnCharge");
+            return s;
         }
+
+        static string Row(string title, string value) => "lblTitle TextView \"" + title + "\"\n      lblValue TextView \"" + value + "\"";
 
         void Card(string no, string exp = "1230", string cvv = "123")
         {
@@ -48,13 +52,23 @@ namespace GallaBex.Tests
         public void MeteredFareWithTipFeeAndSignatureIsApprovedThenOkReturnsToIdle()
         {
             d.Login();
-            ToCard("2500");
+            // Confirm Total lists the fee of the current amounts: $1 on 18.00, then $2 once a
+            // higher tip makes it 25.00.
+            var s = ToCard("1500");
+            Assert.Contains(Row("Service Fee", "1.00"), s);
+            Assert.Contains(Row("Total", "19.00"), s);
+            // Back on the total returns to the tip amount.
+            d.Run("tap btnBackSpace", "tap btnBack", "tap btnDelete", "tap btnDelete", "tap btnDelete");
+            s = d.Keys("1000", "tap btnNext");
+            Assert.Contains(Row("Service Fee", "2.00"), s);
+            Assert.Contains(Row("Total", "27.00"), s);
+            d.Run("tap btnCharge");
             Card("4242424242424242");
-            var s = d.Run("tap btnMasterNext");
-            Assert.Contains("txtTotalSign TextView \"Fare $25.00 + Tip $5.00 + Service Fee $2.00 = Total $32.00\"", s);
+            s = d.Run("tap btnMasterNext");
+            Assert.Contains("txtTotalSign TextView \"Fare $15.00 + Tip $10.00 + Service Fee $2.00 = Total $27.00\"", s);
             Assert.Contains("dialog \"Attention\" \"Please sign in the box before you go on.\"", s);
             s = d.Sees("lblApproved TextView \"APPROVED\"", "button OK", "touch sigView 10,10 50,60 120,80 200,40", "tap btnMasterNext");
-            Assert.Contains("txtScoreValue TextView \"32.00\"", s);
+            Assert.Contains("txtScoreValue TextView \"27.00\"", s);
             d.Sees("buttonFlatRate", "tap btnNoThanks");
         }
 
@@ -193,6 +207,7 @@ namespace GallaBex.Tests
             Card("4000000000000119");
             var s = d.Sees("lblApproved TextView \"STORED AND APPROVED\"");
             Assert.Contains("tblReceipt TableLayout gone", s);
+            Assert.Contains("lblApprovedSF TextView \"Stored: the charge is kept on this tablet.\"", s);
             var stored = AppStart.MyApplication.MyStoreForwards.Single();
             Assert.True(stored.StoreForward);
             Assert.StartsWith("SF-1005-", stored.ReferenceNo);

@@ -63,7 +63,7 @@ namespace GallaBex.Tests
             d.Run("tap GetSettings_BtnSetWiFi");
             Event("[activity] android.settings.WIFI_SETTINGS");
             d.Run("tap GetSettings_BtnAppUpdate");
-            Event("[activity] android.intent.action.VIEW file:///sdcard/Download/GallaBex/");
+            Event("[activity] android.intent.action.VIEW file://" + d.Dir + "/sdcard/Download/GallaBex/");
             Assert.Contains("lblMsg TextView \"Select your working city\"", d.Run("tap GetSettings_BtnWorkCity"));
 
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.Admin; AppStart.DisplayStep(); });
@@ -86,9 +86,14 @@ namespace GallaBex.Tests
         [Fact]
         public void NewerVersionOffersTheDownloadWhichInstallsIt()
         {
-            d.Login("2015550108", "8888", Device.Html("A new version of the app is available. Download it now?"));
+            const string notice = "A new version of the app is available. Download it now?";
+            d.Login("2015550108", "8888", Device.Html(notice));
+            // Cancel leads on to the idle screen; the notice comes back when idle is drawn again.
+            Assert.Contains("buttonFlatRate", d.Run("tap imgCancelButton"));
+            d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.NoRide; AppStart.DisplayStep(); });
+            Assert.Contains(Device.Html(notice), d.Run());
             d.Run("tap imgYesButton");
-            Event("[activity] android.intent.action.VIEW file:///sdcard/Download/GallaBex/");
+            Event("[activity] android.intent.action.VIEW file://" + d.Dir + "/sdcard/Download/GallaBex/");
         }
 
         [Fact]
@@ -97,7 +102,7 @@ namespace GallaBex.Tests
             d.Login("2015550109", "9999", Device.Html("This version of the app is no longer supported. Please download the new version."));
             Assert.Equal(AppStep.DownLoadNewVersion, AppInfo.CurrentStep);
             d.Run("tap imgOkButton");
-            Event("[activity] android.intent.action.VIEW file:///sdcard/Download/GallaBex/");
+            Event("[activity] android.intent.action.VIEW file://" + d.Dir + "/sdcard/Download/GallaBex/");
             string file;
             lock (d.Host.Events) file = d.Host.Events.Last(e => e.Contains("GallaBex.apk")).Split(' ')[2]["file://".Length..];
             Assert.Equal(File.ReadAllBytes(Path.Combine(d.Server.Data, "GallaBex.apk")), File.ReadAllBytes(file));

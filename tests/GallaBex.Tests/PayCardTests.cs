@@ -59,7 +59,7 @@ namespace GallaBex.Tests
         }
 
         [Fact]
-        public void DelayedFundingHasNoFeeThenNoOneIsAvailable()
+        public void DelayedFundingHasNoFeeThenNoOneIsAvailableAndOkReturnsToTheMenu()
         {
             d.Login("2015550107", "7777");
             var s = Menu(5, "tvMessageDelayed TextView \"Vouchers of the last 48 hours are funded later.\"");
@@ -71,6 +71,13 @@ namespace GallaBex.Tests
             Assert.Equal(101m, Balance);
             s = Menu(5, "tvTitle TextView \"No One Available.\"");
             Assert.Contains(Html("No vouchers older than 48 hours are waiting for payment."), s);
+            Assert.Contains("gridMenuButtons GridView", d.Run("tap imgOkButton"));
+            Assert.Equal(AppStep.Configuration, AppInfo.CurrentStep);
+
+            // So does OK on a funding answer that is not OK (the service is down).
+            AppInfo.REST_URL = AppInfo.REST_URL_TEST = "http://127.0.0.1:9/";
+            Menu(4, "tvTitle TextView \"Status Code Not OK\"");
+            Assert.Contains("gridMenuButtons GridView", d.Run("tap imgOkButton"));
         }
 
         void Funding(FundingPayCardInfo info, AppStep step) => d.Host.Invoke(() =>

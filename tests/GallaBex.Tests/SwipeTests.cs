@@ -76,6 +76,10 @@ namespace GallaBex.Tests
             d.Sees(KeyedEntry);
             Assert.True(AppStart.ChargeInfo.SwipeFailed);
             Assert.Contains("title: Enter Card Number", d.Run("tap btnCharge"));
+
+            // The next ride starts with no bad swipes.
+            d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.NoRide; AppStart.DisplayStep(); });
+            Assert.Contains(SwipeScreen, ToSwipe("1500"));
         }
 
         [Fact]
@@ -84,6 +88,15 @@ namespace GallaBex.Tests
             Assert.Contains(KeyedEntry, ToSwipe("1500", false));
             Assert.False(AppStart.ChargeInfo.SwipeFailed);
             Assert.False(CardReaderDevice.Swipe("4242424242424242", "3012", "Doe/Jane"));
+
+            // On the swipe screen, a reader plugged in is started and one unplugged leads to keyed entry.
+            d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.Swipe; new GallaBex.Forms.Swipe().Show(); });
+            CardReaderDevice.Plug();
+            d.Run("wait");
+            Assert.True(CardReaderDevice.SwipeBad());
+            d.Sees(SwipeScreen);
+            CardReaderDevice.Unplug();
+            d.Sees(KeyedEntry);
         }
 
         [Fact]

@@ -276,8 +276,8 @@ namespace GallaBex
         }
 
         #region Card reader
-        public void OnDevicePlugged() { }
-        public void OnDeviceUnplugged() { }
+        public void OnDevicePlugged() { RedrawSwipeStep(); }
+        public void OnDeviceUnplugged() { RedrawSwipeStep(); }
         public void OnCardSwipeDetected() { }
         public void OnDecodingStart() { }
         public void OnError(string p0) { LogIt("Reader: " + p0); }
@@ -316,6 +316,19 @@ namespace GallaBex
                 lCharge.Swiped = true;
                 BadSwipeCount = 0;
                 ProcessStep(true);
+            });
+        }
+
+        /// <summary>
+        /// While the swipe step is current it is drawn again: with the reader present it starts
+        /// the reader, else it goes on to keyed entry.
+        /// </summary>
+        void RedrawSwipeStep()
+        {
+            RunOnUiThread(() =>
+            {
+                if (AppInfo.CurrentStep == AppStep.Swipe)
+                    DisplayStep();
             });
         }
 

@@ -142,6 +142,10 @@ namespace GallaBex.Forms
             List<ListItem> s = myList;
             ChargeInfo i = AppStart.ChargeInfo;
 
+            // The service fee is worked out from the current amounts, so its row and the total
+            // match what is charged.
+            i.TPFee = i.GetMelvaVoFee(i.TotalWithTip);
+
             #region " Voucher Number "
             //Voucher Number
             if (!string.IsNullOrEmpty(i.VoucherNo))
@@ -194,15 +198,6 @@ namespace GallaBex.Forms
         /// </summary>
         void SetInitialState()
         {
-            //Verify the service fee
-            if (AppStart.ChargeInfo.TPFee <= 0)
-            {
-                // A fee of zero or less is treated as not yet calculated and is derived from the
-                // total with tip. SetupFields has already run, so the list row for the fee is
-                // added only if TPFee was positive beforehand.
-                AppStart.ChargeInfo.TPFee = AppStart.ChargeInfo.GetMelvaVoFee(AppStart.ChargeInfo.TotalWithTip);
-            }
-
             //Display the Disclaimer
             lblFeeMsg.Text = string.Format(lblFeeMsg.Text, AppStart.ChargeInfo.TPFee.ToString("N2"));
 

@@ -14,7 +14,7 @@ namespace GallaBex.Utils
     {
         public string WEB_GALLABEX_PACKAGE = "http://" + Common.IP_ADDRESS + "/" + "downloads/GallaBex.apk";
         public string FILE_GALLABEX_FILE_NAME = "{0}-GallaBex.apk";
-        public string FILE_GALLABEX_PACKAGE = "/sdcard/Download/GallaBex/";
+        public string FILE_GALLABEX_PACKAGE = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Download/GallaBex/");
         string fileName;
 
         protected override void OnPreExecute()

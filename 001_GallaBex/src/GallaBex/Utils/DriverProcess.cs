@@ -129,7 +129,7 @@ namespace GallaBex.Utils
                         else
                         {
                             MessageForm versionForm = new MessageForm(AppStart.AppName, MyConstants.NewVersionAvailable, true);
-                            versionForm.Show();
+                            versionForm.Show(true);
                         }
                         break;
                     }
@@ -146,11 +146,13 @@ namespace GallaBex.Utils
                     // Every new ride starts from a fresh ChargeInfo built from the current driver
                     // info, so amounts from the previous ride are dropped.
                     AppStart.ChargeInfo = new ChargeInfo(AppStart.MyDriverInfo);
+                    AppStart.BadSwipeCount = 0;
                     new NoRide().Show();
                     break;
                 case AppStep.ChargeYourRide:
                     AppInfo.EnableTimerLatestDriverInfo();
                     AppStart.ChargeInfo = new ChargeInfo(AppStart.MyDriverInfo);
+                    AppStart.BadSwipeCount = 0;
                     new NoRide().Show();
                     break;
                 case AppStep.SelectTip:
@@ -632,6 +634,8 @@ namespace GallaBex.Utils
                     case AppStep.DownLoadNewVersion:
                         if (!pOkPressed)
                         {
+                            // Cancel on the optional notice: the idle screen, without the download.
+                            AppInfo.CurrentStep = AppStep.ChargeYourRide;
                             break;
                         }
                         AppStart.DownloadNewVersion();

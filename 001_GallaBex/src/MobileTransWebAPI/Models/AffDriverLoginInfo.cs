@@ -285,6 +285,8 @@ namespace MobileTransWebAPI.Models
             else if (!GallaBex.AppInfo.UpdatingDriverProfile)
             {
                 GallaBex.AppInfo.ResetIdleTimeout();
+                // OK on the message leads back to the settings menu, not to this step's request again.
+                GallaBex.AppInfo.CurrentStep = GallaBex.Enums.AppStep.Configuration;
                 GallaBex.Forms.MessageForm msg = new GallaBex.Forms.MessageForm("Status Code Not OK", String.Format("Status Code {0}\r\n{1}", response.StatusCode, response.Content));
                 msg.Show();
             }
@@ -318,6 +320,7 @@ namespace MobileTransWebAPI.Models
                 if (!LanvoDex.StringUtils.IsNullOrEmpty(inf3.ErrorMessage))
                 {
                     GallaBex.AppInfo.ResetIdleTimeout();
+                    GallaBex.AppInfo.CurrentStep = GallaBex.Enums.AppStep.Configuration;
                     GallaBex.Forms.MessageForm msg2 = new GallaBex.Forms.MessageForm("No One Available.", inf3.ErrorMessage);
                     msg2.FontSize = 28;
                     msg2.Show();
@@ -334,6 +337,8 @@ namespace MobileTransWebAPI.Models
             else if (!GallaBex.AppInfo.UpdatingDriverProfile)
             {
                 GallaBex.AppInfo.ResetIdleTimeout();
+                // OK on the message leads back to the settings menu, not to this step's request again.
+                GallaBex.AppInfo.CurrentStep = GallaBex.Enums.AppStep.Configuration;
                 GallaBex.Forms.MessageForm msg = new GallaBex.Forms.MessageForm("Status Code Not OK", String.Format("Status Code {0}\r\n{1}", response.StatusCode, response.Content));
                 msg.Show();
             }

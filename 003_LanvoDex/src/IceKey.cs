@@ -332,7 +332,7 @@ namespace LanvoDex
 
 
             Encoding enc = new ASCIIEncoding();
-            return enc.GetString(cipherText).Trim();
+            return enc.GetString(cipherText).TrimEnd(' ');
 
         }   
       

@@ -58,7 +58,8 @@ namespace LanvoDex
         {
             Android.Graphics.BitmapFactory.Options bmpFactoryOptions = new Android.Graphics.BitmapFactory.Options();
             bmpFactoryOptions.InJustDecodeBounds = true;
-            Android.Graphics.BitmapFactory.DecodeStream(pContentResolver.OpenInputStream(pUri), null, bmpFactoryOptions);
+            using (System.IO.Stream lStream = pContentResolver.OpenInputStream(pUri))
+                Android.Graphics.BitmapFactory.DecodeStream(lStream, null, bmpFactoryOptions);
 
             int heightRatio = (int)Math.Ceiling(bmpFactoryOptions.OutHeight / (float)pHeight);
             int widthRatio = (int)Math.Ceiling(bmpFactoryOptions.OutWidth / (float)pWidth);
@@ -76,7 +77,8 @@ namespace LanvoDex
             }
 
             bmpFactoryOptions.InJustDecodeBounds = false;
-            return Android.Graphics.BitmapFactory.DecodeStream(pContentResolver.OpenInputStream(pUri), null, bmpFactoryOptions);
+            using (System.IO.Stream lStream = pContentResolver.OpenInputStream(pUri))
+                return Android.Graphics.BitmapFactory.DecodeStream(lStream, null, bmpFactoryOptions);
         }
 
         

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -22,9 +23,17 @@ CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureIn
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.ClearProviders();
 // Charges carry a signature and profiles a photo inside the encrypted "b" of a GET.
-builder.WebHost.ConfigureKestrel(k => { k.Limits.MaxRequestBufferSize = null; k.Limits.MaxRequestLineSize = k.Limits.MaxRequestHeadersTotalSize = 1 << 24; });
+// An https:// address (the update's download) takes a certificate made at each start; it is
+// written to the data folder as service.crt, for the device to trust.
+var certRequest = new CertificateRequest("CN=127.0.0.1", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+var san = new SubjectAlternativeNameBuilder();
+san.AddIpAddress(System.Net.IPAddress.Loopback);
+certRequest.CertificateExtensions.Add(san.Build());
+var cert = certRequest.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+builder.WebHost.ConfigureKestrel(k => { k.Limits.MaxRequestBufferSize = null; k.Limits.MaxRequestLineSize = k.Limits.MaxRequestHeadersTotalSize = 1 << 24; k.ConfigureHttpsDefaults(h => h.ServerCertificate = cert); });
 var app = builder.Build();
 var s = new Store(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data"));
+File.WriteAllText(Path.Combine(s.Dir, "service.crt"), cert.ExportCertificatePem());
 
 app.Use(async (ctx, next) => { await next(); Console.WriteLine($"{ctx.Request.Method} {ctx.Request.Path} {(ctx.RequestAborted.IsCancellationRequested ? "dropped" : ctx.Response.StatusCode)}"); });
 app.MapGet("/melvavostatic/datetime/GetUnixDateTime", () => DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -19,7 +20,7 @@ namespace GallaBex.Tests
     public sealed class RideServer : IDisposable
     {
         readonly Process process;
-        public readonly string Url, Data;
+        public readonly string Url, Https, Data;
         public readonly List<string> Output = new List<string>();
 
         public static string Root
@@ -42,7 +43,7 @@ namespace GallaBex.Tests
             var config = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
             var dll = Path.Combine(Root, "stubs", "RideService", "bin", config, "net10.0", "RideService.dll");
             var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            foreach (var a in new[] { dll, "--urls", "http://127.0.0.1:0", "--data", data }) psi.ArgumentList.Add(a);
+            foreach (var a in new[] { dll, "--urls", "http://127.0.0.1:0;https://127.0.0.1:0", "--data", data }) psi.ArgumentList.Add(a);
             var first = new TaskCompletionSource<string>();
             process = new Process { StartInfo = psi };
             process.OutputDataReceived += (s, e) =>
@@ -53,8 +54,10 @@ namespace GallaBex.Tests
             process.Start();
             process.BeginOutputReadLine();
             if (!first.Task.Wait(30000) || first.Task.Result == null) throw new InvalidOperationException("the ride service did not start: " + string.Join("\n", Output) + process.StandardError.ReadToEnd());
-            // "RideService on http://127.0.0.1:PORT, data DIR"
-            Url = first.Task.Result.Split(' ')[2].TrimEnd(',') + "/";
+            // "RideService on http://127.0.0.1:PORT, https://127.0.0.1:PORT, data DIR"
+            var urls = first.Task.Result.Split(' ').Select(u => u.TrimEnd(',')).ToList();
+            Url = urls.First(u => u.StartsWith("http://")) + "/";
+            Https = urls.First(u => u.StartsWith("https://"));
         }
 
         public void Dispose()
@@ -93,8 +96,10 @@ namespace GallaBex.Tests
             KeyPad.Value = "";
             CardReaderDevice.Reset();
             var url = Server?.Url ?? "http://127.0.0.1:9/";
+            // The device trusts the service's certificate for the update's HTTPS.
+            if (Server != null) File.Copy(Path.Combine(Server.Data, "service.crt"), Path.Combine(Directory.CreateDirectory(Path.Combine(Dir, "cacerts")).FullName, "service.crt"), true);
             Host = DeviceHost.Start(typeof(AppStart).Assembly, new Dictionary<string, string>
-                { ["REST_URL"] = url, ["MAPS_URL"] = url, ["UPDATE_HOST"] = new Uri(url).Authority }, TextWriter.Null);
+                { ["REST_URL"] = url, ["MAPS_URL"] = url, ["UPDATE_HOST"] = new Uri(Server?.Https ?? url).Authority, ["ADMIN_CODE"] = "0000" }, TextWriter.Null);
             return this;
         }
 
@@ -242,7 +247,7 @@ namespace GallaBex.Tests
         public void WebServiceUsesTestHostForEmptyOrH2OCarrier()
         {
             using var d = new Device(false).Start();
-            string url = AppInfo.REST_URL, carrier = PhoneInfo.CarrierName;
+            string url = AppInfo.REST_URL, testUrl = AppInfo.REST_URL_TEST, carrier = PhoneInfo.CarrierName;
             try
             {
                 AppInfo.REST_URL = "https://api.rideservice.example/";
@@ -251,8 +256,13 @@ namespace GallaBex.Tests
                     PhoneInfo.CarrierName = c;
                     Assert.Equal(host + ".rideservice.example", AppInfo.GetWebService().BaseUrl.Host);
                 }
+                // Run as a test, the test host is kept as it is.
+                AppInfo.REST_URL_TEST = "https://api-testdb.rideservice.example/";
+                AppStart.MyApplication.GetSharedPreferences(AppStart.AppName, Android.Content.FileCreationMode.Private).Edit().PutBoolean("RunAsTest", true).Commit();
+                PhoneInfo.CarrierName = "";
+                Assert.Equal("api-testdb.rideservice.example", AppInfo.GetWebService().BaseUrl.Host);
             }
-            finally { AppInfo.REST_URL = url; PhoneInfo.CarrierName = carrier; }
+            finally { AppInfo.REST_URL = url; AppInfo.REST_URL_TEST = testUrl; PhoneInfo.CarrierName = carrier; }
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using GallaBex.Enums;
 using GallaBex.Forms;
 using LanvoDex;
@@ -47,11 +48,12 @@ namespace GallaBex.Tests
         }
 
         // A map service answering autocomplete with one prediction of four terms and one of three,
-        // and place details whose name is its street.
-        sealed class Maps : IDisposable
+        // place details whose name is its street (after DetailsDelay ms), and {} to the rest.
+        internal sealed class Maps : IDisposable
         {
             readonly HttpListener http = new HttpListener();
             public readonly string Url;
+            public int DetailsDelay, Directions;
 
             public Maps()
             {
@@ -69,6 +71,8 @@ namespace GallaBex.Tests
                         {
                             var c = http.GetContext();
                             var path = c.Request.Url.AbsolutePath;
+                            if (path.Contains("details")) Thread.Sleep(DetailsDelay);
+                            if (path.Contains("directions")) Interlocked.Increment(ref Directions);
                             var body = path.Contains("autocomplete")
                                 ? "{\"predictions\":[{\"description\":\"Four terms\",\"reference\":\"p4\",\"terms\":[{},{},{},{}]},{\"description\":\"Three terms\",\"reference\":\"p3\",\"terms\":[{},{},{}]}]}"
                                 : path.Contains("details")
@@ -102,6 +106,19 @@ namespace GallaBex.Tests
             Assert.Null(Field(a, "mName"));
             Assert.Equal("Canada", Field(a, "mCountry"));
             d.Run("tap btnBack");
+
+            // Back while the place is still looked up leaves for good: no directions follow.
+            maps.DetailsDelay = 1000;
+            d.Run("type txtSearch main");
+            var pick = Task.Run(() => d.Host.Run("item lstPlaces 0"));
+            Thread.Sleep(300);
+            d.Host.Invoke(() => AppStart.MyApplication.FindViewById<Android.Widget.Button>(Resource.Id.btnBack).PerformClick());
+            pick.Wait();
+            var asked = maps.Directions;
+            Thread.Sleep(2000);
+            d.Host.WaitIdle();
+            Assert.Equal(asked, maps.Directions);
+            Assert.Contains("txtSearch EditText", d.Run());
         }
 
         [Fact]

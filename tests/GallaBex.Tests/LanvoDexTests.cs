@@ -67,6 +67,10 @@ namespace GallaBex.Tests
             var lEnc = FrameworkEncryptCBC(Encoding.ASCII.GetBytes(lText), Convert.FromHexString(Key));
             var lPlain = RenveDexCrypto.TDES.DecryptCBC(Convert.ToHexString(lEnc), Key);
             Assert.Equal(lText, lPlain);
+            // A three-key (24-byte) key is applied third key first.
+            var lKey3 = Key + "1122334455667788";
+            lEnc = FrameworkEncryptCBC(Encoding.ASCII.GetBytes(lText), Convert.FromHexString(lKey3));
+            Assert.Equal(lText, RenveDexCrypto.TDES.DecryptCBC(Convert.ToHexString(lEnc), lKey3));
             // Data that is not a whole number of blocks gives nothing back.
             Assert.Equal("", RenveDexCrypto.TDES.DecryptCBC("0011223344", Key));
         }

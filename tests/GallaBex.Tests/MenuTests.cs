@@ -64,16 +64,23 @@ namespace GallaBex.Tests
             Event("[activity] android.settings.WIFI_SETTINGS");
             d.Run("tap GetSettings_BtnAppUpdate");
             Event("[activity] android.intent.action.VIEW file://" + d.Dir + "/sdcard/Download/GallaBex/");
+            // A failed download says so and starts no installer.
+            File.Delete(Path.Combine(d.Server.Data, "GallaBex.apk"));
+            d.Run("tap GetSettings_BtnAppUpdate");
+            d.Sees("dialog \"Download Failed\"");
+            lock (d.Host.Events) Assert.Single(d.Host.Events, e => e.Contains("android.intent.action.VIEW"));
+            d.Run("button OK");
             Assert.Contains("lblMsg TextView \"Select your working city\"", d.Run("tap GetSettings_BtnWorkCity"));
 
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.Admin; AppStart.DisplayStep(); });
             d.Host.Run("tap GetSettings_BtnQuitApp");
             Assert.True(d.Host.Ended);
+            Event("[activity] android.intent.action.MAIN");
             Event("[process] killed");
         }
 
         [Fact]
-        public void AdminPasswordIsTheCodesDefaultWithoutADriversCode()
+        public void AdminPasswordIsTheSettingsCodeWithoutADriversCode()
         {
             d.ToLogin();
             // Not logged in: Driver Training, Enter Fare Manually, Admin.
@@ -81,6 +88,11 @@ namespace GallaBex.Tests
             Assert.Contains("dialog \"Unlock Failed\"", d.Run());
             d.Run("button OK");
             Assert.Contains("GetSettings_BtnQuitApp", d.Run("item gridMenuButtons 2", "type addressField 0000", "button OK"));
+            // Without the ADMIN_CODE setting no password unlocks it.
+            Common.ADMIN_CODE = null;
+            d.ToLogin();
+            d.Run("longtap logo", "item gridMenuButtons 2", "type addressField 0000", "button OK");
+            Assert.Contains("dialog \"Unlock Failed\"", d.Run());
         }
 
         [Fact]

@@ -68,6 +68,18 @@ namespace GallaBex.Tests
             d.Run("type txtValue 654321", "tap btnOk");
             d.Sees(Html("This voucher has already been redeemed."), Keys("0005"));
             Assert.Equal(AppStep.NoRide, AppInfo.CurrentStep);
+
+            // No answer, or one that is not Valid, refuses the voucher too.
+            using var maps = new DirectionsTests.Maps();
+            foreach (var url in new[] { "http://127.0.0.1:9/", maps.Url })
+            {
+                AppInfo.REST_URL = url;
+                Show(AppStep.KioskVoucher);
+                d.Run("type txtValue 123456", "tap btnOk");
+                d.Run(Keys("4444"));
+                d.Host.WaitIdle();
+                Assert.Equal(AppStep.NoRide, AppInfo.CurrentStep);
+            }
         }
 
         [Fact]

@@ -215,13 +215,19 @@ namespace GallaBex
                 mCurrentStep = AppStep.NoRide;
                 return;
             }
-            // If the current step also appears earlier, everything after its last earlier entry is
-            // cut, so going back unwinds the loop instead of replaying it.
+            // If the current step also appears earlier, that last earlier entry and everything after
+            // it are cut, so going back unwinds the loop to the step before it instead of replaying it.
             if (AppInfo.PreviousStepList.Contains(mCurrentStep))
             {
                 while (AppInfo.PreviousStepList.Last() != mCurrentStep)
                 {
                     AppInfo.PreviousStepList.RemoveAt(AppInfo.PreviousStepList.Count - 1);
+                }
+                AppInfo.PreviousStepList.RemoveAt(AppInfo.PreviousStepList.Count - 1);
+                if (AppInfo.PreviousStepList.Count <= 0)
+                {
+                    mCurrentStep = AppStep.NoRide;
+                    return;
                 }
             }
             // Pops the new current step off the history; this setter is bypassed on purpose so the
@@ -264,9 +270,8 @@ namespace GallaBex
             var lCarrierName = PhoneInfo.CarrierName;
             // An empty carrier name or the H2O carrier always switches the host to the test
             // database, even when the test flag is off. The host is lower-cased first so the
-            // Replace matches; if the URL is already the test one, "-testdb" is inserted a second
-            // time.
-            if (StringUtils.IsNullOrEmpty(lCarrierName) || lCarrierName.Equals(H2O, StringComparison.CurrentCultureIgnoreCase))
+            // Replace matches; a URL that is already the test one is left as it is.
+            if (!AppStart.RunAsTest() && (StringUtils.IsNullOrEmpty(lCarrierName) || lCarrierName.Equals(H2O, StringComparison.CurrentCultureIgnoreCase)))
             {
                 lURL = lURL.ToLower().Replace(".rideservice.example","-testdb.rideservice.example");
             }

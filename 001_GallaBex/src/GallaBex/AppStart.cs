@@ -64,6 +64,7 @@ namespace GallaBex
             }
             LanvoDex.GPS.MapHelper.BaseUrl = Intent.GetStringExtra("MAPS_URL") ?? LanvoDex.GPS.MapHelper.BaseUrl;
             Common.IP_ADDRESS = Intent.GetStringExtra("UPDATE_HOST") ?? Common.IP_ADDRESS;
+            Common.ADMIN_CODE = Intent.GetStringExtra("ADMIN_CODE");
             Droid.StartupHelper.Initialize(this);
 
             var lPhone = (TelephonyManager)GetSystemService(TelephonyService);

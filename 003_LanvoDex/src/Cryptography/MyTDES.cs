@@ -23,13 +23,13 @@ namespace LanvoDex.Cryptography
             }
 
             //以下為解密動作
-            TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
+            using TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
             tdes.Mode = CipherMode.ECB;
             tdes.Padding = PaddingMode.None;
             tdes.KeySize = 192;
             tdes.Key = TrueKey;
             tdes.IV = IV;
-            ICryptoTransform cTransform = tdes.CreateDecryptor();
+            using ICryptoTransform cTransform = tdes.CreateDecryptor();
             return cTransform.TransformFinalBlock(Data, 0, Data.Length);
         }
         public static byte[] DecryptCBC(byte[] Data, byte[] Key)
@@ -51,22 +51,22 @@ namespace LanvoDex.Cryptography
             }
 
             //以下為解密動作
-            TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
+            using TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
             tdes.Mode = CipherMode.CBC;
             tdes.Padding = PaddingMode.None;
             tdes.KeySize = 192;
             tdes.Key = TrueKey;
             tdes.IV = IV;
-            ICryptoTransform cTransform = tdes.CreateDecryptor();
+            using ICryptoTransform cTransform = tdes.CreateDecryptor();
             return cTransform.TransformFinalBlock(Data, 0, Data.Length);
         }
         public static byte[] EncryptECB(byte[] input, byte[] key)
         {
-            TripleDESCryptoServiceProvider TDES = new TripleDESCryptoServiceProvider();
+            using TripleDESCryptoServiceProvider TDES = new TripleDESCryptoServiceProvider();
             TDES.Key = key;
             TDES.Mode = CipherMode.ECB;
             TDES.Padding = PaddingMode.None;
-            ICryptoTransform DESEncrypt = TDES.CreateEncryptor();
+            using ICryptoTransform DESEncrypt = TDES.CreateEncryptor();
             return DESEncrypt.TransformFinalBlock(input, 0, input.Length);
         }
     }

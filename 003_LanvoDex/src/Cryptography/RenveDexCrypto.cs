@@ -512,10 +512,10 @@ namespace LanvoDex.Cryptography
                     Array.Copy(key, Key3, 8);
                 }
                 byte[] s1;
-                DES.Decrypte(data, Key1, out s1);
+                DES.Decrypte(data, Key3, out s1);
                 byte[] s2;
                 DES.Encrypte(s1, Key2, out s2);
-                DES.Decrypte(s2, Key3, out result);
+                DES.Decrypte(s2, Key1, out result);
                 return true;
             }
             public static string DecryptCBC(string data, string key)

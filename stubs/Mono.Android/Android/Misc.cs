@@ -21,7 +21,7 @@ namespace Android
 {
     public static class Resource
     {
-        public static class Attribute { public const int AlertDialogStyle = 16842845; }
+        public static class Drawable { public const int IcDialogAlert = 17301543; }
     }
 }
 

@@ -48,6 +48,8 @@ namespace GallaBex.Controls
         public void ClearCanvas()
         {
             mBitmap.EraseColor(backgroundColor1);
+            Signed = false;
+            Invalidate();
         }
 
         public Android.Graphics.Bitmap getBitmap()

@@ -80,7 +80,7 @@ namespace GallaBex.Forms
 
 			if (StringUtils.IsNullOrEmpty(phoneNo))
 			{
-				lblPhoneNo.Visibility = ViewStates.Visible;
+				lblPhoneNo.Visibility = ViewStates.Gone;
 			}
 
 			btnBack.SetBackgroundResource(Resource.Drawable.BackButton);
@@ -112,12 +112,9 @@ namespace GallaBex.Forms
 
 		private void performQuitApplication(object o, EventArgs e)
 		{
-			// FeedbackFlags.IgnoreGlobal makes the tap vibrate even when the system haptic setting
+			// FeedbackFlags.IgnoreGlobalSetting makes the tap vibrate even when the system haptic setting
 			// is off.
-			btnQuitApp.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
-
-		    AppStart.MyApplication.Finish();
-		    Process.KillProcess(Android.OS.Process.MyPid());
+			btnQuitApp.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
 			Intent homeIntent = new Intent (Intent.ActionMain);
 			homeIntent.AddCategory (Intent.CategoryHome);
@@ -127,12 +124,15 @@ namespace GallaBex.Forms
 			homeIntent.SetFlags (ActivityFlags.NewTask);
 
 			AppStart.MyApplication.StartActivity (homeIntent);
+
+		    AppStart.MyApplication.Finish();
+		    Process.KillProcess(Android.OS.Process.MyPid());
 		}
 
 
 		private void performEditWiFi(object o, EventArgs e)
 		{ 
-			btnSetWiFi.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+			btnSetWiFi.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
             // The system Wi-Fi settings open as a separate activity on top of the kiosk. The admin
             // screen stays underneath.
             AppStart.MyApplication.StartActivity(new Intent(Settings.ActionWifiSettings));
@@ -142,7 +142,7 @@ namespace GallaBex.Forms
         {
 			while (true)
 			{
-				btnCarNo.PerformHapticFeedback (FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+				btnCarNo.PerformHapticFeedback (FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
 				AppInfo.CurrentStep = AppStep.CarNo;
 
@@ -154,7 +154,7 @@ namespace GallaBex.Forms
 
 		private void performBack(object o, EventArgs e)
 		{
-            btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+            btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
             // Navigation away from this screen is left to AppStart.ProcessStep, with false as its
             // argument.

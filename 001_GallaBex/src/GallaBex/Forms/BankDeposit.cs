@@ -76,7 +76,7 @@ namespace GallaBex.Forms
         private void takePhoto (object o, EventArgs e)
         {
 			while (true) {
-				btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+				btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
 				if (CameraUtils.HasCamera (this._thisFormActivity)) 
 				{
@@ -121,7 +121,7 @@ namespace GallaBex.Forms
 		{
 			while (true)
 			{
-				btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+				btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
 				// Back maps the preview step to this capture screen and this screen to
 				// Configuration. Any other step is simply redisplayed.

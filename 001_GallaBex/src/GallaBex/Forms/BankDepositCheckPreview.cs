@@ -83,7 +83,7 @@ namespace GallaBex.Forms
         {
             while (true)
             {
-                btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+                btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
                 // The wait indicator is shown before the profile is built and saved, so it covers
                 // the whole submission.
@@ -110,7 +110,7 @@ namespace GallaBex.Forms
 
         private void performBack(object o, EventArgs e)
         {
-            btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+            btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
             // A new BankDeposit re-inflates TakePicturePageFive and binds new handlers.
             // AppInfo.CurrentStep is not changed here.

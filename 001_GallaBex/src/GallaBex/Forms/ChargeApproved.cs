@@ -116,7 +116,7 @@ namespace GallaBex.Forms
 
         private void OnSMS(object c, EventArgs e)
         {
-            btnSMS.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.VirtualKey); // vibrate
+            btnSMS.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting); // vibrate
             // For test cards the demo notice is skipped only when the driver's cell equals
             // "0000000000"; then the SMS step runs as for a real card.
             if (AppStart.ChargeResult.IsTestCard && AppStart.MyDriverInfo.Cell != "0000000000")
@@ -131,7 +131,7 @@ namespace GallaBex.Forms
 
         private void OnEmail(object c, EventArgs e)
         {
-            btnEmail.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.VirtualKey); // vibrate
+            btnEmail.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting); // vibrate
             // Test cards never reach the e-mail step; they only get the demo notice.
             if (AppStart.ChargeResult.IsTestCard)
             {
@@ -147,7 +147,7 @@ namespace GallaBex.Forms
         {
             // Shared by No Thanks and OK, so feedback always comes from btnNoThanks whichever was
             // tapped.
-            btnNoThanks.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.VirtualKey); // vibrate
+            btnNoThanks.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting); // vibrate
             AppStart.ProcessStep(true);
         }
 

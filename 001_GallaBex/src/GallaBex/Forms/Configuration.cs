@@ -53,7 +53,7 @@ namespace GallaBex.Forms {
             string PhoneNo = AppInfo.GetTabletNo();
 			lblPhoneNo.Text = string.Format("Tablet: No.{0}", PhoneNo.Length == 10 ? StringUtils.FormattedPhoneNumber(PhoneNo) : PhoneNo);
 			if (StringUtils.IsNullOrEmpty(PhoneNo)) {
-                lblPhoneNo.Visibility = ViewStates.Visible;
+                lblPhoneNo.Visibility = ViewStates.Gone;
 			}
 			btnBack.SetBackgroundResource(Resource.Drawable.Button_Red);
 			btnBack.Click += GoBack;
@@ -232,7 +232,7 @@ namespace GallaBex.Forms {
 			EditText addressField = DlgView.FindViewById<EditText>(Resource.Id.addressField);
 			HideDialogKeyboard(sender, e);
 			string Password = addressField.Text;
-			if (Password != (StringUtils.IsNullOrEmpty(AppStart.MyDriverInfo.AdminCode) ? "0000" : AppStart.MyDriverInfo.AdminCode)) {
+			if (Password != (StringUtils.IsNullOrEmpty(AppStart.MyDriverInfo.AdminCode) ? Common.ADMIN_CODE : AppStart.MyDriverInfo.AdminCode)) {
 				AppStart.ShowErrorMessage("Unlock Failed", "The Password is Incorrect.");
 				return;
 			} else {

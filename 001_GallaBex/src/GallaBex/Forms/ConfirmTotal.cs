@@ -72,7 +72,7 @@ namespace GallaBex.Forms
             // Stop the idle timer first so a pending tick cannot switch to the no-ride screen
             // after the rider has moved on.
             MyTimer.Enabled = false;
-            btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+            btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
             AppStart.ProcessStep(false);
         }
 
@@ -85,7 +85,7 @@ namespace GallaBex.Forms
         void btnCharge_Click(object sender, EventArgs e)
         {
             MyTimer.Enabled = false;
-            btnCharge.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+            btnCharge.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
             // With no voucher the rider still has to give a card, so the flow goes to card entry.
             // With a voucher the charge runs straight away.
             if (string.IsNullOrEmpty(AppStart.ChargeInfo.VoucherNo))

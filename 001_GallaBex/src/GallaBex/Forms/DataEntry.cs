@@ -67,7 +67,7 @@ namespace GallaBex.Forms
         void btnOk_Click(object sender, EventArgs e)
         {
             //button clicked feedback
-            btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+            btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
             bool ValueVerified = false;
 
@@ -106,7 +106,7 @@ namespace GallaBex.Forms
         void btnCancel_Click(object sender, EventArgs e)
         {
             //button clicked feedback
-            btnCancel.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobal);
+            btnCancel.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
             //Hide the Keyboard
             AppStart.HideKeyboard(txtValue);

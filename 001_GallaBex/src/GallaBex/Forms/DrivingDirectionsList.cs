@@ -23,6 +23,7 @@ namespace GallaBex.Forms
     public class DrivingDirectionsList
     {
         public System.Timers.Timer mMapTimer;
+        private bool mLeft;
         private List<string> listRoutes;
         private DateTime requestTime;
         protected Android.Widget.RelativeLayout relativeLayout1;
@@ -64,8 +65,8 @@ namespace GallaBex.Forms
             AppInfo.GetCurrentLocation(null);
 
             this.lblVersion.Text = AppStart.VersionLabel;
-            // Disabling the timer stops further refreshes before leaving this screen.
-            btnBack.Click += (c,e)=> { mMapTimer.Enabled = false; AppStart.DisplayStep(); };
+            // Leaving stops further refreshes, also those of a lookup or a tick still on its way.
+            btnBack.Click += (c,e)=> { mLeft = true; if (mMapTimer != null) mMapTimer.Enabled = false; AppStart.DisplayStep(); };
             lblDestination.Text = "Parking " + AppInfo.DestinationAddress.ShortAddress;
             ShowDetails();
         }
@@ -117,11 +118,16 @@ namespace GallaBex.Forms
                 AppInfo.DestinationAddress = addr;
                 ((Activity)AppStart.MyApplication).RunOnUiThread(() =>
                 {
+                    if (mLeft)
+                    {
+                        AppStart.HidePleaseWait();
+                        return;
+                    }
 
                     Resume(addr);
 
-                    // The timer is created only after the place lookup finishes. The back button
-                    // dereferences mMapTimer, so it is null if pressed before then.
+                    // The timer is created only after the place lookup finishes, and not at all
+                    // once Back has left the screen.
                     mMapTimer = new System.Timers.Timer(500);
                     mMapTimer.Elapsed += MMapTimer_Elapsed;
                     mMapTimer.AutoReset = true;
@@ -137,6 +143,7 @@ namespace GallaBex.Forms
             // the UI thread, so ticks never pile up while a refresh is still in progress.
             mMapTimer.Stop();
             ((Activity)AppStart.MyApplication).RunOnUiThread(() => {
+                if (mLeft) return;
                 Resume();
                 mMapTimer.Start();
             });

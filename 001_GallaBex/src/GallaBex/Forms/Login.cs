@@ -107,7 +107,7 @@ namespace GallaBex.Forms
 			lblForgotPin.PerformHapticFeedback(Android.Views.FeedbackConstants.KeyboardTap, Android.Views.FeedbackFlags.IgnoreGlobalSetting);
 			// Same phone rule as submit. On failure no request is sent; the driver is told to call
 			// Dispatch instead and focus returns to the phone field.
-			if (txtPhone.Text.Trim().Length < 10 || txtPhone.Text.StartsWith("8") || txtPhone.Text.StartsWith("1"))
+			if (txtPhone.Text.Trim().Length < 10 || txtPhone.Text.Trim().StartsWith("8") || txtPhone.Text.Trim().StartsWith("1"))
 			{
 				AppStart.MyApplication.ShowAlert("Forgot PIN?", "Please contact Dispatch with your Cell Number and Vehicle Number for assitance.", null, false);
 				AppStart.ShowKeyboard(txtPhone);
@@ -117,7 +117,7 @@ namespace GallaBex.Forms
 			new MobileTransWebAPI.Models.AffDriverLoginInfo()
 			{
 				DriverID = AppStart.MyDriverInfo.DriverID,
-				Phone = txtPhone.Text
+				Phone = txtPhone.Text.Trim()
 			}.ForgotPIN();
 		}
 		/// <summary>
@@ -137,11 +137,11 @@ namespace GallaBex.Forms
 			// it flags.
 			AppStart.HideKeyboard(txtPIN);
 
-			// Rejects numbers with fewer than 10 characters after trimming, or starting with 8 or
-			// 1. The prefix test runs on the untrimmed text, so a leading space slips past it.
+			// Rejects numbers that, trimmed as they are sent, have fewer than 10 characters or
+			// start with 8 or 1.
 			// This must stay identical to the forgot-PIN check so both paths accept the same
 			// numbers.
-			if (txtPhone.Text.Trim().Length < 10 || txtPhone.Text.StartsWith("8") || txtPhone.Text.StartsWith("1"))
+			if (txtPhone.Text.Trim().Length < 10 || txtPhone.Text.Trim().StartsWith("8") || txtPhone.Text.Trim().StartsWith("1"))
 			{
 				txtPhone.Error = "Invalid Phone Number";
 
@@ -168,7 +168,7 @@ namespace GallaBex.Forms
 			var mydriver = new MobileTransWebAPI.Models.AffDriverLoginInfo()
 			{
 				DriverID = AppStart.MyDriverInfo.DriverID,
-				Phone = txtPhone.Text,
+				Phone = txtPhone.Text.Trim(),
 				PIN = txtPIN.Text,
 				Vehicle = AppStart.MyApplication.VehicleNo,
 				AppName = AppStart.AppName,

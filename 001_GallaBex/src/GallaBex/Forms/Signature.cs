@@ -88,7 +88,7 @@ namespace GallaBex.Forms
                     AlertDialog message;
 
                     message = new AlertDialog.Builder(m_activity).Create();
-                    message.SetIcon(Android.Resource.Attribute.AlertDialogStyle);
+                    message.SetIcon(Android.Resource.Drawable.IcDialogAlert);
                     message.SetTitle(m_activity.GetString(Resource.String.WaitAttention));
                     message.SetMessage(m_activity.GetString(Resource.String.WaitSign));
                     message.SetButton((int)DialogButtonType.Positive, m_activity.GetString(Resource.String.Ok), delegate

@@ -118,8 +118,8 @@ namespace GallaBex.Forms
         }
 
 		private void loadComponents() {
-			// An orientation of 1 loads the portrait layout; any other value loads landscape.
-			if (m_activity.WindowManager.DefaultDisplay.Orientation == 1)
+			// A portrait screen loads the portrait layout; any other loads landscape.
+			if (m_activity.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Portrait)
 				loadPortrait();
 			else
 				loadLandscape();

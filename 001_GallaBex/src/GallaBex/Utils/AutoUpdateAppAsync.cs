@@ -12,7 +12,7 @@ namespace GallaBex.Utils
 {
     public class AutoUpdateAppAsync : AsyncTask
     {
-        public string WEB_GALLABEX_PACKAGE = "http://" + Common.IP_ADDRESS + "/" + "downloads/GallaBex.apk";
+        public string WEB_GALLABEX_PACKAGE = "https://" + Common.IP_ADDRESS + "/" + "downloads/GallaBex.apk";
         public string FILE_GALLABEX_FILE_NAME = "{0}-GallaBex.apk";
         public string FILE_GALLABEX_PACKAGE = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Download/GallaBex/");
         string fileName;
@@ -48,25 +48,26 @@ namespace GallaBex.Utils
                 } while (System.IO.File.Exists(Path.Combine(directory, string.Format(FILE_GALLABEX_FILE_NAME, i - 1))));
 
                 // download the file
-                Stream input = url.OpenStream();
+                using Stream input = url.OpenStream();
 
                 using (FileStream output = System.IO.File.Open(fileName, FileMode.Create))
                 {
                     byte[] data = new byte[1024];
                     long total = 0;
                     int count;
-                    while (total < lenghtOfFile)
+                    while ((count = input.Read(data, 0, data.Length)) > 0)
                     {
-                        count = input.Read(data, 0, data.Length);
                         total += count;
-                        // publishing the progress....
+                        // publishing the progress.... (none when the server sends no length)
                         long numerador = total * 100;
-                        long progreso = numerador / lenghtOfFile;
+                        long progreso = lenghtOfFile > 0 ? numerador / lenghtOfFile : 0;
                         AppStart.MyApplication.MyProgressDialog.Progress = Convert.ToInt32(progreso);
                         PublishProgress(new Java.Lang.Object[] { progreso });
                         // writing data to file
                         output.Write(data, 0, count);
                     }
+                    if (total < lenghtOfFile)
+                        throw new EndOfStreamException();
                 }
                 input.Close();
                 // Borramos los Archivos antiguos
@@ -84,6 +85,8 @@ namespace GallaBex.Utils
             }
             catch (Exception)
             {
+                // A missing or partial file is not handed to the installer.
+                fileName = null;
             }
             return null;
         }
@@ -91,6 +94,11 @@ namespace GallaBex.Utils
         protected override void OnPostExecute(Java.Lang.Object result)
         {
             ((Activity)AppStart.MyApplication).DismissDialog(0);
+            if (fileName == null)
+            {
+                AppStart.ShowErrorMessage("Download Failed", "The new version could not be downloaded.");
+                return;
+            }
             // instalación
             Intent intent = new Intent(Android.Content.Intent.ActionView);
             intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(fileName)), "application/vnd.android.package-archive");

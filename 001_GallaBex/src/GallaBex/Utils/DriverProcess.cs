@@ -620,6 +620,7 @@ namespace GallaBex.Utils
                         }
                         break;
                     case AppStep.Passengers:
+                        charge.Passengers = StringUtils.IsNullOrEmpty(KeyPad.Value) ? 0 : Convert.ToInt32(KeyPad.Value);
                         if (charge.Passengers == 0)
                         {
                             String msg = MyConstants.PassengerCountIsMissing;
@@ -628,7 +629,6 @@ namespace GallaBex.Utils
                             return;
                         }
 
-                        charge.Passengers = Convert.ToInt32(KeyPad.Value);
                         AppInfo.ReturnToPreviousStep();
                         break;
                     case AppStep.DownLoadNewVersion:
@@ -674,6 +674,7 @@ namespace GallaBex.Utils
                     case AppStep.ChargeApproved:
                         AppInfo.CurrentStep = AppStep.NoRide;
                         AppStart.DisplayStep();
+                        refresh = false;
                         break;
                     case AppStep.EndApp:
                         break;
@@ -825,7 +826,7 @@ namespace GallaBex.Utils
                             // Without a reader, a total above a non-zero PassengerVerificationAmt
                             // needs extra passenger verification. The step moves to BillingZip and
                             // the charge is not made.
-                            if (!AppStart.RenveDexReaderController.IsDevicePresent &&
+                            if ((AppStart.RenveDexReaderController == null || !AppStart.RenveDexReaderController.IsDevicePresent) &&
                                 driver.PassengerVerificationAmt > 0 &&
                                 charge.TotalCharge > driver.PassengerVerificationAmt)
                             {
@@ -1045,7 +1046,7 @@ namespace GallaBex.Utils
                         break;
                 }
 
-                // Cleared only where a charge or a background validation is started.
+                // Cleared where a charge or a background validation is started, or the new step is already shown.
                 if (refresh)
                     AppStart.DisplayStep();
             }

@@ -20,10 +20,12 @@ namespace GallaBex.Utils
     }
 
     /// <summary>
-    /// Settings the update reads: the host that serves the new version.
+    /// Settings: the host that serves the new version, and the admin code of a tablet whose
+    /// driver has none (none unless the launch sets ADMIN_CODE).
     /// </summary>
     public static class Common
     {
         public static string IP_ADDRESS = "downloads.rideservice.example";
+        public static string ADMIN_CODE;
     }
 }

@@ -39,7 +39,7 @@ namespace MobileTransWebAPI.Models
             if (response.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 ValidateVoucherResponse validateVoucherResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<ValidateVoucherResponse>(response.Content);
-                if (!StringUtils.IsNullOrEmpty(validateVoucherResponse.ErrorMsg))
+                if (!StringUtils.IsNullOrEmpty(validateVoucherResponse.ErrorMsg) || !validateVoucherResponse.Valid)
                 {
                     if (!validateVoucherResponse.Valid)
                     {
@@ -49,6 +49,12 @@ namespace MobileTransWebAPI.Models
                         return;
                     }
                 }
+            }
+            else
+            {
+                GallaBex.AppInfo.CurrentStep = GallaBex.Enums.AppStep.NoRide;
+                new GallaBex.Forms.MessageForm("Status Code Not OK", GallaBex.AppInfo.ServiceError(response)).Show();
+                return;
             }
             GallaBex.AppStart.DisplayStep();
         }

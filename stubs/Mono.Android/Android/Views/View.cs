@@ -17,7 +17,7 @@ namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
     public enum FeedbackConstants { VirtualKey = 1, KeyboardTap = 3 }
-    [Flags] public enum FeedbackFlags { None = 0, VirtualKey = 1, IgnoreViewSetting = 1, IgnoreGlobal = 2, IgnoreGlobalSetting = 2 }
+    [Flags] public enum FeedbackFlags { None = 0, IgnoreViewSetting = 1, IgnoreGlobalSetting = 2 }
     public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
     [Flags] public enum WindowManagerFlags { KeepScreenOn = 128 }
 

@@ -2,18 +2,33 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 namespace Java.Net
 {
     public class URL : Java.Lang.Object
     {
-        internal static readonly HttpClient Http = new HttpClient();
+        internal static readonly HttpClient Http = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = Trusted });
         readonly Uri uri;
         public URL(string spec) { uri = new Uri(spec); }
         public URLConnection OpenConnection() => new URLConnection(uri);
         public Stream OpenStream() => URLConnection.Get(uri).Content.ReadAsStream();
         public override string ToString() => uri.ToString();
+
+        // As a device with user-installed certificates: besides the system's, it trusts those in
+        // the data folder's cacerts (PEM files).
+        static bool Trusted(HttpRequestMessage request, X509Certificate2 certificate, X509Chain systemChain, SslPolicyErrors errors)
+        {
+            var dir = Path.Combine(Android.App.DeviceHost.DataFolder, "cacerts");
+            if (errors != SslPolicyErrors.RemoteCertificateChainErrors || !Directory.Exists(dir)) return errors == SslPolicyErrors.None;
+            using var chain = new X509Chain();
+            chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+            chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+            foreach (var f in Directory.GetFiles(dir)) chain.ChainPolicy.CustomTrustStore.Add(X509Certificate2.CreateFromPem(File.ReadAllText(f)));
+            return chain.Build(certificate);
+        }
     }
 
     public class URLConnection : Java.Lang.Object

@@ -25,7 +25,7 @@ builder.Logging.ClearProviders();
 // Charges carry a signature and profiles a photo inside the encrypted "b" of a GET.
 // An https:// address (the update's download) takes a certificate made at each start; it is
 // written to the data folder as service.crt, for the device to trust.
-var certRequest = new CertificateRequest("CN=127.0.0.1", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+var certRequest = new CertificateRequest("CN=127.0.0.1", ECDsa.Create(ECCurve.NamedCurves.nistP256), HashAlgorithmName.SHA256);
 var san = new SubjectAlternativeNameBuilder();
 san.AddIpAddress(System.Net.IPAddress.Loopback);
 certRequest.CertificateExtensions.Add(san.Build());

@@ -153,6 +153,8 @@ namespace GallaBex.Tests
             Assert.Contains(icon, d.Run());
             d.Sees("btnCharge Button", "tap " + button);
             Assert.Equal(tip, AppStart.ChargeInfo.Gratuity);
+            // Charge stops Confirm Total's idle timer, which would reach the next test's Confirm Total.
+            d.Run("tap btnCharge");
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.SelectTip; AppStart.DisplayStep(); });
             Assert.Contains("title: Enter Tip", d.Run("tap btnTip4"));
             Assert.Equal(AppStep.TipOther, AppInfo.CurrentStep);

@@ -88,6 +88,8 @@ namespace GallaBex.Tests
             Assert.Contains(KeyedEntry, ToSwipe("1500", false));
             Assert.False(AppStart.ChargeInfo.SwipeFailed);
             Assert.False(CardReaderDevice.Swipe("4242424242424242", "3012", "Doe/Jane"));
+            // Charge stops Confirm Total's idle timer, here and at the end, lest it reach a later Confirm Total.
+            d.Run("tap btnCharge");
 
             // On the swipe screen, a reader plugged in is started and one unplugged leads to keyed entry.
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.Swipe; new GallaBex.Forms.Swipe().Show(); });
@@ -97,6 +99,7 @@ namespace GallaBex.Tests
             d.Sees(SwipeScreen);
             CardReaderDevice.Unplug();
             d.Sees(KeyedEntry);
+            d.Run("tap btnCharge");
         }
 
         [Fact]

@@ -75,7 +75,6 @@ namespace GallaBex.Tests
             d.Host.Invoke(() => { AppInfo.CurrentStep = AppStep.Admin; AppStart.DisplayStep(); });
             d.Host.Run("tap GetSettings_BtnQuitApp");
             Assert.True(d.Host.Ended);
-            Event("[activity] android.intent.action.MAIN");
             Event("[process] killed");
         }
 

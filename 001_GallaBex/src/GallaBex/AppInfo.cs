@@ -210,11 +210,6 @@ namespace GallaBex
             {
                 AppInfo.PreviousStepList.RemoveAt(AppInfo.PreviousStepList.Count - 1);
             }
-            if (AppInfo.PreviousStepList.Count <= 0)
-            {
-                mCurrentStep = AppStep.NoRide;
-                return;
-            }
             // If the current step also appears earlier, that last earlier entry and everything after
             // it are cut, so going back unwinds the loop to the step before it instead of replaying it.
             if (AppInfo.PreviousStepList.Contains(mCurrentStep))
@@ -224,11 +219,11 @@ namespace GallaBex
                     AppInfo.PreviousStepList.RemoveAt(AppInfo.PreviousStepList.Count - 1);
                 }
                 AppInfo.PreviousStepList.RemoveAt(AppInfo.PreviousStepList.Count - 1);
-                if (AppInfo.PreviousStepList.Count <= 0)
-                {
-                    mCurrentStep = AppStep.NoRide;
-                    return;
-                }
+            }
+            if (AppInfo.PreviousStepList.Count <= 0)
+            {
+                mCurrentStep = AppStep.NoRide;
+                return;
             }
             // Pops the new current step off the history; this setter is bypassed on purpose so the
             // step being left is not pushed back on.
@@ -263,7 +258,8 @@ namespace GallaBex
         public static RestClient GetWebService()
         {
             var lURL = REST_URL;
-            if (AppStart.RunAsTest())
+            bool lRunAsTest = AppStart.RunAsTest();
+            if (lRunAsTest)
             {
                 lURL = REST_URL_TEST;
             }
@@ -271,7 +267,7 @@ namespace GallaBex
             // An empty carrier name or the H2O carrier always switches the host to the test
             // database, even when the test flag is off. The host is lower-cased first so the
             // Replace matches; a URL that is already the test one is left as it is.
-            if (!AppStart.RunAsTest() && (StringUtils.IsNullOrEmpty(lCarrierName) || lCarrierName.Equals(H2O, StringComparison.CurrentCultureIgnoreCase)))
+            if (!lRunAsTest && (StringUtils.IsNullOrEmpty(lCarrierName) || lCarrierName.Equals(H2O, StringComparison.CurrentCultureIgnoreCase)))
             {
                 lURL = lURL.ToLower().Replace(".rideservice.example","-testdb.rideservice.example");
             }

@@ -61,7 +61,7 @@ namespace GallaBex.Forms
         public void Show()
 		{
 			InitializeViews();
-			btnBack.SetBackgroundResource(2130837512);
+			btnBack.SetBackgroundResource(Resource.Drawable.BackButton);
 			btnBack.Click += new EventHandler(BtnBack_Click);
 			lblVersion.Text = GallaBex.AppStart.VersionLabel;
 			tvNoResults.Visibility = ViewStates.Gone;
@@ -70,7 +70,7 @@ namespace GallaBex.Forms
 				Places = new List<GooglePlacesItem>();
 			}
 			txtSearch.AddTextChangedListener(new SearchTextWatcher(this));
-			PlacesAdapter = new GenericAdapter<GooglePlacesItem>(activity, 2130903066, GetPlaces);
+			PlacesAdapter = new GenericAdapter<GooglePlacesItem>(activity, Resource.Layout.PlaceListItem, GetPlaces);
 			lstPlaces.Adapter = PlacesAdapter;
 			lstPlaces.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(LstPlaces_ItemClick);
 			lstPlaces.Focusable = true;
@@ -159,19 +159,19 @@ namespace GallaBex.Forms
 
 		private void InitializeViews()
 		{
-			activity.SetContentView(2130903054);
-			relativeLayout1 = activity.FindViewById<RelativeLayout>(2131296256);
-			imgBackground = activity.FindViewById<ImageView>(2131296257);
-			imgLogo = activity.FindViewById<ImageView>(2131296258);
-			btnBack = activity.FindViewById<Button>(2131296259);
-			lblTitle = activity.FindViewById<TextView>(2131296318);
-			layoutSearch = activity.FindViewById<LinearLayout>(2131296320);
-			txtSearch = activity.FindViewById<EditText>(2131296321);
-			lblResults = activity.FindViewById<TextView>(2131296322);
-			lstPlaces = activity.FindViewById<ListView>(2131296323);
-			tvNoResults = activity.FindViewById<TextView>(2131296325);
-			imgPoweredBy = activity.FindViewById<ImageView>(2131296324);
-			lblVersion = activity.FindViewById<TextView>(2131296260);
+			activity.SetContentView(Resource.Layout.AddressSearch);
+			relativeLayout1 = activity.FindViewById<RelativeLayout>(Resource.Id.relativeLayout1);
+			imgBackground = activity.FindViewById<ImageView>(Resource.Id.imgBackground);
+			imgLogo = activity.FindViewById<ImageView>(Resource.Id.imgLogo);
+			btnBack = activity.FindViewById<Button>(Resource.Id.btnBack);
+			lblTitle = activity.FindViewById<TextView>(Resource.Id.lblTitle);
+			layoutSearch = activity.FindViewById<LinearLayout>(Resource.Id.layoutSearch);
+			txtSearch = activity.FindViewById<EditText>(Resource.Id.txtSearch);
+			lblResults = activity.FindViewById<TextView>(Resource.Id.lblResults);
+			lstPlaces = activity.FindViewById<ListView>(Resource.Id.lstPlaces);
+			tvNoResults = activity.FindViewById<TextView>(Resource.Id.tvNoResults);
+			imgPoweredBy = activity.FindViewById<ImageView>(Resource.Id.imgPoweredBy);
+			lblVersion = activity.FindViewById<TextView>(Resource.Id.lblVersion);
 		}
 
 		public AddressSearch()

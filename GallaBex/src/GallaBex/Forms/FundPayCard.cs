@@ -93,17 +93,17 @@ namespace GallaBex.Forms
 
 		private void InitializeViews()
 		{
-			activity.SetContentView(2130903055);
-			relativeLayout1 = activity.FindViewById<RelativeLayout>(2131296256);
-			imgLogo = activity.FindViewById<ImageView>(2131296258);
-			lblMessage = activity.FindViewById<TextView>(2131296271);
-			tvDriverFee = activity.FindViewById<TextView>(2131296326);
-			tvMessage = activity.FindViewById<TextView>(2131296272);
-			tvMessage2 = activity.FindViewById<TextView>(2131296274);
-			tvMessageDelayed = activity.FindViewById<TextView>(2131296327);
-			tvPaymentWarning = activity.FindViewById<TextView>(2131296328);
-			btnBack = activity.FindViewById<ImageView>(2131296259);
-			btnOk = activity.FindViewById<ImageView>(2131296275);
+			activity.SetContentView(Resource.Layout.FundPayCard);
+			relativeLayout1 = activity.FindViewById<RelativeLayout>(Resource.Id.relativeLayout1);
+			imgLogo = activity.FindViewById<ImageView>(Resource.Id.imgLogo);
+			lblMessage = activity.FindViewById<TextView>(Resource.Id.lblMessage);
+			tvDriverFee = activity.FindViewById<TextView>(Resource.Id.tvDriverFee);
+			tvMessage = activity.FindViewById<TextView>(Resource.Id.tvMessage);
+			tvMessage2 = activity.FindViewById<TextView>(Resource.Id.tvMessage2);
+			tvMessageDelayed = activity.FindViewById<TextView>(Resource.Id.tvMessageDelayed);
+			tvPaymentWarning = activity.FindViewById<TextView>(Resource.Id.tvPaymentWarning);
+			btnBack = activity.FindViewById<ImageView>(Resource.Id.btnBack);
+			btnOk = activity.FindViewById<ImageView>(Resource.Id.btnOk);
 		}
 
 		public FundPayCard()

@@ -55,7 +55,7 @@ namespace GallaBex.Utils
                 int buttonHeight = AppInfo.ScaledHeight(65 + IncreaseButtonHeight);
                 float textSize = (float)30;
                 btn.SetTextSize(Android.Util.ComplexUnitType.Dip, textSize);
-                btn.LayoutParameters = new AbsListView.LayoutParams(-1, buttonHeight);
+                btn.LayoutParameters = new AbsListView.LayoutParams(ViewGroup.LayoutParams.MatchParent, buttonHeight);
                 btn.SetTextColor(Color.White);
                 btn.SetShadowLayer(3, 3, 2, Color.Black);
                 // The handler is attached once per new button; a recycled button keeps its

@@ -223,11 +223,11 @@ namespace LanvoDex
 
             GC.Collect();
 
-            View localView =  (View) convertView;
+            View localView =  convertView;
 
             if (localView == null || this.mAlwaysUseNewView)
             {
-                localView = (View)((LayoutInflater)Context.GetSystemService("layout_inflater"))
+                localView = ((LayoutInflater)Context.GetSystemService("layout_inflater"))
                 .Inflate(this.mLayoutViewId, null);
             }
             if (position < Count)

@@ -92,8 +92,7 @@ namespace GallaBex.Forms
 					// With ExtraOutput set, the camera writes the full-size image to PhotoUri
 					// instead of returning a thumbnail. The result is delivered to the activity's
 					// OnActivityResult with request code 1.
-					intent.PutExtra (Android.Provider.MediaStore.ExtraOutput, 
-						(Android.OS.IParcelable)PhotoUri);
+					intent.PutExtra (Android.Provider.MediaStore.ExtraOutput, PhotoUri);
 					intent.PutExtra ("return-data", false);
 
 					_thisFormActivity.StartActivityForResult(intent, 1);

@@ -223,7 +223,7 @@ namespace GallaBex.Forms {
             dialog.SetView(DlgView);
             dialog.SetButton((int)DialogButtonType.Negative, "OK", AdminPasswordEntered);
             dialog.SetButton((int)DialogButtonType.Positive, "CANCEL", HideDialogKeyboard);
-            ((Dialog)dialog).Show();
+            dialog.Show();
             addressField.RequestFocus();
             ShowKeyboard(addressField);
         }
@@ -267,7 +267,7 @@ namespace GallaBex.Forms {
 			dialog.SetButton((int)DialogButtonType.Negative, "OK", PinEntered);
 			dialog.SetButton((int)DialogButtonType.Positive, "CANCEL", HideDialogKeyboard);
 
-			((Dialog)dialog).Show();
+			dialog.Show();
 			addressField.RequestFocus();
 			ShowKeyboard(addressField);
 		}

@@ -44,8 +44,8 @@ namespace GallaBex.Forms
                 TextView txt = v.FindViewById<TextView>(Resource.Id.lvLine1);
                 TextView txt2 = v.FindViewById<TextView>(Resource.Id.lvLine2);
                 ImageView icon = v.FindViewById<ImageView>(Resource.Id.lvimageView1);
-                txt.SetTextSize(Android.Util.ComplexUnitType.Sp, (float)44);
-                txt2.SetTextSize(Android.Util.ComplexUnitType.Sp, (float)44);
+                txt.SetTextSize(Android.Util.ComplexUnitType.Sp, 44);
+                txt2.SetTextSize(Android.Util.ComplexUnitType.Sp, 44);
                 icon.Visibility = Android.Views.ViewStates.Gone;
 
                 txt2.Text = "";
@@ -116,7 +116,7 @@ namespace GallaBex.Forms
                 // The resolved address replaces the global destination before any route requests,
                 // so later refreshes use these coordinates.
                 AppInfo.DestinationAddress = addr;
-                ((Activity)AppStart.MyApplication).RunOnUiThread(() =>
+                AppStart.MyApplication.RunOnUiThread(() =>
                 {
                     if (mLeft)
                     {
@@ -142,7 +142,7 @@ namespace GallaBex.Forms
             // The timer is stopped before the UI work and restarted only after Resume has run on
             // the UI thread, so ticks never pile up while a refresh is still in progress.
             mMapTimer.Stop();
-            ((Activity)AppStart.MyApplication).RunOnUiThread(() => {
+            AppStart.MyApplication.RunOnUiThread(() => {
                 if (mLeft) return;
                 Resume();
                 mMapTimer.Start();
@@ -189,7 +189,7 @@ namespace GallaBex.Forms
                                 // the result is applied on the UI thread. Any exception here is
                                 // dropped, and the next attempt comes at least ten seconds later.
                                 var dir = LanvoDex.GPS.MapHelper.DrivingDirections(new Coordinate((decimal)AppInfo.CurrentAddress.Latitude, (decimal)AppInfo.CurrentAddress.Longitude), new Coordinate((decimal)dest.Latitude, (decimal)dest.Longitude), true);
-                                ((Activity)AppStart.MyApplication).RunOnUiThread(() =>
+                                AppStart.MyApplication.RunOnUiThread(() =>
                                 {
                                     if (dir != null)
                                     {

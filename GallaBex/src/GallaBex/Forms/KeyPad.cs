@@ -131,16 +131,16 @@ namespace GallaBex.Forms
 
             // GONE removes the button from the layout as well as hiding it.
             if (pHideBackBtn)
-                ((View)btnBack).Visibility = ViewStates.Gone;
+                btnBack.Visibility = ViewStates.Gone;
         }
 
         private void btnKey_Click(object sender, EventArgs e)
         {
-            ((View)btnNext).PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
+            btnNext.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
 
             // Each key's Tag carries the text it adds, or the backspace marker. This one handler
             // serves all digit keys and delete.
-            var b = ((object)((View)(sender as ImageButton)).Tag).ToString();
+            var b = (sender as ImageButton).Tag.ToString();
 
             // The comparison ignores case under the current culture.
             if (b.Equals(Globals_Core.BACK_SPACE_STRING, StringComparison.CurrentCultureIgnoreCase))
@@ -283,14 +283,14 @@ namespace GallaBex.Forms
 
         private void btnNext_Click(object sender, EventArgs e)
         {
-            ((View)btnNext).PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
+            btnNext.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
             // true moves the payment flow forward. The back button passes false.
             AppStart.ProcessStep(true);
         }
 
         private void btnBack_Click(object sender, EventArgs e)
         {
-            ((View)btnBack).PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
+            btnBack.PerformHapticFeedback(FeedbackConstants.KeyboardTap, FeedbackFlags.IgnoreGlobalSetting);
             AppStart.ProcessStep(false);
         }
     }

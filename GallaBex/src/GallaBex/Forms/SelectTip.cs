@@ -255,11 +255,11 @@ namespace GallaBex.Forms {
                 lblValue.Text = Value.ToString("N2");
                 // Text size in sp: 44 for emphasised rows, 40 otherwise.
                 if (LargerFont) {
-                    lblTitle.SetTextSize(ComplexUnitType.Sp, Convert.ToInt32(44));
-                    lblValue.SetTextSize(ComplexUnitType.Sp, Convert.ToInt32(44));
+                    lblTitle.SetTextSize(ComplexUnitType.Sp, 44);
+                    lblValue.SetTextSize(ComplexUnitType.Sp, 44);
                 } else {
-                    lblTitle.SetTextSize(ComplexUnitType.Sp, Convert.ToInt32(40));
-                    lblValue.SetTextSize(ComplexUnitType.Sp, Convert.ToInt32(40));
+                    lblTitle.SetTextSize(ComplexUnitType.Sp, 40);
+                    lblValue.SetTextSize(ComplexUnitType.Sp, 40);
                 }
                 // The settings icon is shown only on rows that can be selected.
                 if (Selectable) {

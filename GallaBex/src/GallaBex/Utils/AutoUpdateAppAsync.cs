@@ -20,7 +20,7 @@ namespace GallaBex.Utils
         protected override void OnPreExecute()
         {
             base.OnPreExecute();
-            ((Activity)AppStart.MyApplication).ShowDialog(0);
+            AppStart.MyApplication.ShowDialog(0);
         }
 
         protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] values)
@@ -93,7 +93,7 @@ namespace GallaBex.Utils
 
         protected override void OnPostExecute(Java.Lang.Object result)
         {
-            ((Activity)AppStart.MyApplication).DismissDialog(0);
+            AppStart.MyApplication.DismissDialog(0);
             if (fileName == null)
             {
                 AppStart.ShowErrorMessage("Download Failed", "The new version could not be downloaded.");

@@ -53,7 +53,7 @@ namespace GallaBex.Utils
                 // IncreaseButtonHeight is read only when a button is first built, so changing it
                 // later leaves recycled buttons at their old height.
                 int buttonHeight = AppInfo.ScaledHeight(65 + IncreaseButtonHeight);
-                float textSize = (float)30;
+                float textSize = 30;
                 btn.SetTextSize(Android.Util.ComplexUnitType.Dip, textSize);
                 btn.LayoutParameters = new AbsListView.LayoutParams(ViewGroup.LayoutParams.MatchParent, buttonHeight);
                 btn.SetTextColor(Color.White);

@@ -70,17 +70,17 @@ namespace GallaBex.Utils
 
         void getTransactionsResponse(IRestResponse response)
         {
-            ((Activity)AppStart.MyApplication).RunOnUiThread(() =>
+            AppStart.MyApplication.RunOnUiThread(() =>
             {
                 // Any status other than 200, including a timeout, shows the failure message.
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     TransListResult data = JsonConvert.DeserializeObject<TransListResult>(response.Content);
-                    ((Activity)AppStart.MyApplication).RunOnUiThread(() => new TransHistory(data).Show());
+                    AppStart.MyApplication.RunOnUiThread(() => new TransHistory(data).Show());
                 }
                 else
                 {
-                    ((Activity)AppStart.MyApplication).RunOnUiThread(() =>
+                    AppStart.MyApplication.RunOnUiThread(() =>
                     {
                         string sMsg = "Detected_problem_with_RestAPI";
                         new MessageForm("failed", sMsg).Show();

@@ -28,7 +28,7 @@ namespace MobileTransWebAPI.Models
             request.AddParameter("data", textData);
             request.Timeout = 10000;
             client.ExecuteAsync(request, response => {
-                ((Android.App.Activity)GallaBex.AppStart.MyApplication).RunOnUiThread(() => ValidateVoucher_Complete(response));
+                GallaBex.AppStart.MyApplication.RunOnUiThread(() => ValidateVoucher_Complete(response));
             });
         }
 

@@ -480,15 +480,11 @@ namespace GallaBex
                 {
                     var prefs = AppStart.MyApplication.GetSharedPreferences(AppStart.AppName, FileCreationMode.Private);
                     lPhoneNo = prefs.GetString("DevicePhoneNo","");
-                    // Runs once; the stored number is preferred and the SIM is only read when
-                    // nothing is stored. The SIM value is not saved back.
-                    while(true)
+                    // The stored number is preferred and the SIM is only read when nothing is
+                    // stored. The SIM value is not saved back.
+                    if (StringUtils.IsNullOrEmpty(lPhoneNo))
                     {
-                        if (StringUtils.IsNullOrEmpty(lPhoneNo))
-                        {
-                            lPhoneNo = AppInfo.GetPhoneNumber();
-                        }
-                        break;
+                        lPhoneNo = AppInfo.GetPhoneNumber();
                     }
 
                 }

@@ -26,7 +26,6 @@ using RestSharp;
 
 using Android.Content.PM;
 
-using Android.Runtime;
 using Java.IO;
 using Android;
 
@@ -35,7 +34,6 @@ using ZXing;
 using RestSharp.Extensions;
 
 
-using Android.OS;
 
 
 namespace GallaBex.Forms
@@ -140,16 +138,11 @@ namespace GallaBex.Forms
 
         private void performEditCarNumber(object o, EventArgs e)
         {
-			while (true)
-			{
-				btnCarNo.PerformHapticFeedback (FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
+			btnCarNo.PerformHapticFeedback (FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
-				AppInfo.CurrentStep = AppStep.CarNo;
+			AppInfo.CurrentStep = AppStep.CarNo;
 
-				AppStart.DisplayStep ();
-
-				break;
-			}
+			AppStart.DisplayStep ();
         }
 
 		private void performBack(object o, EventArgs e)

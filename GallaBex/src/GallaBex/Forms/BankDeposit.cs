@@ -24,7 +24,6 @@ using RestSharp;
 
 using Android.Content.PM;
 
-using Android.Runtime;
 using Java.IO;
 using Android;
 
@@ -75,82 +74,73 @@ namespace GallaBex.Forms
 
         private void takePhoto (object o, EventArgs e)
         {
-			while (true) {
-				btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
+			btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
-				if (CameraUtils.HasCamera (this._thisFormActivity)) 
-				{
-                    // The external store is used only when media is mounted, and the internal
-                    // store otherwise. The resulting Uri is kept as a string in AppStart.
-                    AppStart.CameraImageUri = _thisFormActivity.ContentResolver.Insert(CameraUtils.IsExternalMediaMounted() ? MediaStore.Images.Media.ExternalContentUri : MediaStore.Images.Media.InternalContentUri, new ContentValues()).ToString();
+			if (CameraUtils.HasCamera (this._thisFormActivity)) 
+			{
+                // The external store is used only when media is mounted, and the internal
+                // store otherwise. The resulting Uri is kept as a string in AppStart.
+                AppStart.CameraImageUri = _thisFormActivity.ContentResolver.Insert(CameraUtils.IsExternalMediaMounted() ? MediaStore.Images.Media.ExternalContentUri : MediaStore.Images.Media.InternalContentUri, new ContentValues()).ToString();
 
-                    // This second, separate entry always goes to the external store. It is the one
-                    // handed to the camera as its output target.
-                    PhotoUri = _thisFormActivity.ContentResolver.Insert(Android.Provider.MediaStore.Images.Media.ExternalContentUri, new ContentValues());
+                // This second, separate entry always goes to the external store. It is the one
+                // handed to the camera as its output target.
+                PhotoUri = _thisFormActivity.ContentResolver.Insert(Android.Provider.MediaStore.Images.Media.ExternalContentUri, new ContentValues());
 
-					var intent = new Intent (MediaStore.ActionImageCapture);
-					// With ExtraOutput set, the camera writes the full-size image to PhotoUri
-					// instead of returning a thumbnail. The result is delivered to the activity's
-					// OnActivityResult with request code 1.
-					intent.PutExtra (Android.Provider.MediaStore.ExtraOutput, PhotoUri);
-					intent.PutExtra ("return-data", false);
+				var intent = new Intent (MediaStore.ActionImageCapture);
+				// With ExtraOutput set, the camera writes the full-size image to PhotoUri
+				// instead of returning a thumbnail. The result is delivered to the activity's
+				// OnActivityResult with request code 1.
+				intent.PutExtra (Android.Provider.MediaStore.ExtraOutput, PhotoUri);
+				intent.PutExtra ("return-data", false);
 
-					_thisFormActivity.StartActivityForResult(intent, 1);
-				}
+				_thisFormActivity.StartActivityForResult(intent, 1);
+			}
 
-				else
-				{
-					var f = new MessageForm(StringConstants.NoCameraPresentMessageTitle,
-						StringConstants.NoCameraPresentMessageBody);
-					
-					f.Show();
+			else
+			{
+				var f = new MessageForm(StringConstants.NoCameraPresentMessageTitle,
+					StringConstants.NoCameraPresentMessageBody);
+				
+				f.Show();
 
-					// Returning here leaves the screen as it is, so no photo Uris are created when
-					// there is no camera.
-					return;
+				// Returning here leaves the screen as it is, so no photo Uris are created when
+				// there is no camera.
+				return;
 
-				}
-
-				break;
 			}
         }
 
 
 		private void performBack(object o, EventArgs e)
 		{
-			while (true)
+			btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
+
+			// Back maps the preview step to this capture screen and this screen to
+			// Configuration. Any other step is simply redisplayed.
+			var step = this._currentStep;
+
+			if (step == AppStep.BankDepositCheckPreview)
 			{
-				btnBack.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
-
-				// Back maps the preview step to this capture screen and this screen to
-				// Configuration. Any other step is simply redisplayed.
-				var step = this._currentStep;
-
-				if (step == AppStep.BankDepositCheckPreview)
-				{
-					AppInfo.CurrentStep = AppStep.BankDeposit;
-				}
-				else if (step == AppStep.BankDeposit)
-				{
-					AppInfo.CurrentStep = AppStep.Configuration;
-				}
-				else
-				{
-					AppInfo.CurrentStep = step;
-				}
-
-
-                // DisplayStep replaces the activity's content view, so it is posted to the UI
-                // thread.
-                AppStart.MyApplication.RunOnUiThread (
-					() => 
-					{
-						AppStart.DisplayStep();
-					}
-			    );
-
-				break;
+				AppInfo.CurrentStep = AppStep.BankDeposit;
 			}
+			else if (step == AppStep.BankDeposit)
+			{
+				AppInfo.CurrentStep = AppStep.Configuration;
+			}
+			else
+			{
+				AppInfo.CurrentStep = step;
+			}
+
+
+            // DisplayStep replaces the activity's content view, so it is posted to the UI
+            // thread.
+            AppStart.MyApplication.RunOnUiThread (
+				() => 
+				{
+					AppStart.DisplayStep();
+				}
+		    );
 		}
 
 

@@ -24,7 +24,6 @@ using RestSharp;
 
 using Android.Content.PM;
 
-using Android.Runtime;
 using Java.IO;
 using Android;
 
@@ -81,30 +80,25 @@ namespace GallaBex.Forms
 
         private void performOK(object o, EventArgs e)
         {
-            while (true)
-            {
-                btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
+            btnOk.PerformHapticFeedback(FeedbackConstants.VirtualKey, FeedbackFlags.IgnoreGlobalSetting);
 
-                // The wait indicator is shown before the profile is built and saved, so it covers
-                // the whole submission.
-                AppStart.ShowPleaseWait();
+            // The wait indicator is shown before the profile is built and saved, so it covers
+            // the whole submission.
+            AppStart.ShowPleaseWait();
 
-                    DriverProfile profile;
-                    // The profile is the shared AppStart.NewDriverProfile instance, and the fields
-                    // below are written onto it directly. The three IDs come from the current
-                    // AppStart.MyDriverInfo.
-                    profile = AppStart.NewDriverProfile;
-                    profile.VoidedCheck = BitMapUtils.ToBase64String(_bmp);
-                    profile.DriverID = AppStart.MyDriverInfo.DriverID;
+                DriverProfile profile;
+                // The profile is the shared AppStart.NewDriverProfile instance, and the fields
+                // below are written onto it directly. The three IDs come from the current
+                // AppStart.MyDriverInfo.
+                profile = AppStart.NewDriverProfile;
+                profile.VoidedCheck = BitMapUtils.ToBase64String(_bmp);
+                profile.DriverID = AppStart.MyDriverInfo.DriverID;
 
-                    profile.AffiliateDriverID = AppStart.MyDriverInfo.AffiliateDriverID;
-                    profile.AffiliateID = AppStart.MyDriverInfo.AffiliateID; 
-                    // The step argument tells the save which kind of document this is. For a
-                    // check, that is BankDepositPayout.
-                    profile.SaveVoidedCheckOrDriversLicense (AppStep.BankDepositPayout);
-
-                    break;
-            }
+                profile.AffiliateDriverID = AppStart.MyDriverInfo.AffiliateDriverID;
+                profile.AffiliateID = AppStart.MyDriverInfo.AffiliateID; 
+                // The step argument tells the save which kind of document this is. For a
+                // check, that is BankDepositPayout.
+                profile.SaveVoidedCheckOrDriversLicense (AppStep.BankDepositPayout);
         }
 
 

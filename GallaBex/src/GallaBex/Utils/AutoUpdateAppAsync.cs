@@ -4,7 +4,6 @@ using Android.App;
 using Android.Net;
 using Java.Net;
 using Java.IO;
-using Android.OS;
 using System;
 using System.IO;
 

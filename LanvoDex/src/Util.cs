@@ -89,7 +89,7 @@ namespace LanvoDex
     public static class PhoneInfo
     {
         
-        private static string o;
+        private static string mPhoneNo;
 
         private static string mCarrier = "";
 
@@ -111,7 +111,7 @@ namespace LanvoDex
         {
             set
             {
-                PhoneInfo.o = value;
+                PhoneInfo.mPhoneNo = value;
             }
         }
 

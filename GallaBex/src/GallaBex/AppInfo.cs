@@ -556,7 +556,7 @@ namespace GallaBex
                     {
                         // The callback runs on a new task, not on the scheduler chosen above, so
                         // it must marshal its own UI work.
-                        var task = new TaskFactory().StartNew(pAction);
+                        new TaskFactory().StartNew(pAction);
                     }
                 }
                 // Always leave this to the UI Thread context to avoid the 

@@ -215,14 +215,14 @@ namespace GallaBex.Forms
                 });
             }
 
-            ChargeApproved.ListItem ado = new ChargeApproved.ListItem();
-            ado.Selectable = false;
-            ado.Title = _activity.Resources.GetString(Resource.String.Receipt);
+            ChargeApproved.ListItem totalItem = new ChargeApproved.ListItem();
+            totalItem.Selectable = false;
+            totalItem.Title = _activity.Resources.GetString(Resource.String.Receipt);
             // Total is Fare + Tolls + TPFee + Tip; for example 20.00 + 5.00 + 1.50 + 3.00 shows
             // 29.50.
-            ado.Value = chr.Fare + chr.Tolls + chr.TPFee + chr.Tip;
-            ado.Type = ConfirmBaseType.Total;
-            ListItems.Add(ado);
+            totalItem.Value = chr.Fare + chr.Tolls + chr.TPFee + chr.Tip;
+            totalItem.Type = ConfirmBaseType.Total;
+            ListItems.Add(totalItem);
         }
 
         private List<ChargeApproved.ListItem> GetList()

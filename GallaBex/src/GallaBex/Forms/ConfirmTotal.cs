@@ -139,54 +139,53 @@ namespace GallaBex.Forms
             // Rebuild the list on every Show so amounts from an earlier ride never carry over.
             myList = new List<ListItem>();
 
-            List<ListItem> s = myList;
-            ChargeInfo i = AppStart.ChargeInfo;
+            ChargeInfo charge = AppStart.ChargeInfo;
 
             // The service fee is worked out from the current amounts, so its row and the total
             // match what is charged.
-            i.TPFee = i.GetMelvaVoFee(i.TotalWithTip);
+            charge.TPFee = charge.GetMelvaVoFee(charge.TotalWithTip);
 
             #region " Voucher Number "
             //Voucher Number
-            if (!string.IsNullOrEmpty(i.VoucherNo))
+            if (!string.IsNullOrEmpty(charge.VoucherNo))
             {
                 // When ValueString is set, FillView shows this text instead of a formatted number.
-                s.Add(new ListItem() { Selectable = false, Title = "Voucher", ValueString = i.VoucherNo, Type = ConfirmBaseType.VoucherNo });
+                myList.Add(new ListItem() { Selectable = false, Title = "Voucher", ValueString = charge.VoucherNo, Type = ConfirmBaseType.VoucherNo });
             }
             #endregion
 
             #region " Fare "
             //The fare itself
-            s.Add(new ListItem() { Selectable = false, Title = (i.FlatRate) ? "Flat Fare" : "Fare", Value = i.Fare, Type = ConfirmBaseType.Fare });
+            myList.Add(new ListItem() { Selectable = false, Title = (charge.FlatRate) ? "Flat Fare" : "Fare", Value = charge.Fare, Type = ConfirmBaseType.Fare });
             #endregion
 
             #region " Misc Free "
             //Admin Fee
-            if (i.MiscFee != 0)
-                s.Add(new ListItem() { Selectable = false, Title = "Admin Fee", Value = i.MiscFee, Type = ConfirmBaseType.MiscFee });
+            if (charge.MiscFee != 0)
+                myList.Add(new ListItem() { Selectable = false, Title = "Admin Fee", Value = charge.MiscFee, Type = ConfirmBaseType.MiscFee });
             #endregion
 
             #region " Tolls "
             //Any Tolls
-            if (i.Tolls != 0)
-                s.Add(new ListItem() { Selectable = false, Title = "Tolls", Value = i.Tolls, Type = ConfirmBaseType.Tolls });
+            if (charge.Tolls != 0)
+                myList.Add(new ListItem() { Selectable = false, Title = "Tolls", Value = charge.Tolls, Type = ConfirmBaseType.Tolls });
             #endregion
 
             #region " Gratuity "
             //Tip amount
-            if (i.Gratuity != 0)
-                s.Add(new ListItem() { Selectable = false, Title = "Gratuity", Value = i.Gratuity, Type = ConfirmBaseType.Tip });
+            if (charge.Gratuity != 0)
+                myList.Add(new ListItem() { Selectable = false, Title = "Gratuity", Value = charge.Gratuity, Type = ConfirmBaseType.Tip });
             #endregion
 
             #region " Service Fee "
             //Any MelvaVo Fee
-            if (i.TPFee > 0)
-                s.Add(new ListItem() { Selectable = false, Title = "Service Fee", Value = i.TPFee, Type = ConfirmBaseType.ServiceFee });
+            if (charge.TPFee > 0)
+                myList.Add(new ListItem() { Selectable = false, Title = "Service Fee", Value = charge.TPFee, Type = ConfirmBaseType.ServiceFee });
             #endregion
 
             #region " Total "
             //Post Total
-            s.Add(new ListItem() { Selectable = false, Title = "Total", Value = i.TotalCharge, Type = ConfirmBaseType.Total });
+            myList.Add(new ListItem() { Selectable = false, Title = "Total", Value = charge.TotalCharge, Type = ConfirmBaseType.Total });
             #endregion
 
             //Create the list adapter

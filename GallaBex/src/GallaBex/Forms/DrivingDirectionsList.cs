@@ -88,29 +88,29 @@ namespace GallaBex.Forms
         {
             AppStart.ShowPleaseWait();
             new System.Threading.Thread(async () => {
-                GooglePlaceDetail r1 = await MapHelper.PlaceDetail(AppInfo.DestinationAddress.Placeid, AppInfo.GOOGLE_API_KEY);
-                if(r1 == null)
+                GooglePlaceDetail placeDetail = await MapHelper.PlaceDetail(AppInfo.DestinationAddress.Placeid, AppInfo.GOOGLE_API_KEY);
+                if(placeDetail == null)
                 {
-                    r1 = new GooglePlaceDetail();
+                    placeDetail = new GooglePlaceDetail();
                 }
                 Address addr = new Address();
                 // Name is set only when the place name differs from the street, so the address
                 // does not repeat the street twice.
-                if (r1.result != null && r1.result.name != r1.Street)
+                if (placeDetail.result != null && placeDetail.result.name != placeDetail.Street)
                 {
-                    addr.Name = r1.result.name;
+                    addr.Name = placeDetail.result.name;
                 }
-                addr.Street = r1.Street;
-                addr.City = r1.City;
-                addr.State = r1.State;
-                addr.Country = r1.Country;
+                addr.Street = placeDetail.Street;
+                addr.City = placeDetail.City;
+                addr.State = placeDetail.State;
+                addr.Country = placeDetail.Country;
                 // These are wrapped separately so that a missing ZIP or geometry leaves that field
                 // at its default without losing the rest of the address.
-                try { addr.ZIP = r1.ZipCode; } catch (Exception ex1) { }
+                try { addr.ZIP = placeDetail.ZipCode; } catch (Exception ex1) { }
                 try
                 {
-                    addr.Latitude = (double)r1.result.geometry.location.lat;
-                    addr.Longitude = (double)r1.result.geometry.location.lng;
+                    addr.Latitude = (double)placeDetail.result.geometry.location.lat;
+                    addr.Longitude = (double)placeDetail.result.geometry.location.lng;
                 } catch (Exception ex) { };
 
                 // The resolved address replaces the global destination before any route requests,
@@ -169,12 +169,11 @@ namespace GallaBex.Forms
             try
             {
                 AppInfo.GetCurrentLocation(null);
-                var t1 = DateTime.Now;
                 // The timer fires every half second, but a directions request goes out only once
                 // ten seconds have passed since the last one, so most ticks just refresh the
                 // current location. requestTime starts at DateTime.MinValue, so the first call
                 // always sends a request.
-                if (t1.Subtract(requestTime).TotalSeconds >= 10)
+                if (DateTime.Now.Subtract(requestTime).TotalSeconds >= 10)
                 {
                     requestTime = DateTime.Now;
                     lblVersion.Text = AppStart.VersionLabel + "  - " + requestTime.ToString("t");

@@ -140,12 +140,12 @@ namespace GallaBex.Forms
 
             // Each key's Tag carries the text it adds, or the backspace marker. This one handler
             // serves all digit keys and delete.
-            var b = (sender as ImageButton).Tag.ToString();
+            var key = (sender as ImageButton).Tag.ToString();
 
             // The comparison ignores case under the current culture.
-            if (b.Equals(Globals_Core.BACK_SPACE_STRING, StringComparison.CurrentCultureIgnoreCase))
+            if (key.Equals(Globals_Core.BACK_SPACE_STRING, StringComparison.CurrentCultureIgnoreCase))
             {
-                b = "";
+                key = "";
 
                 if (Value.Length > 0)
                     Value = StringUtils.Left(Value, Value.Length - 1);
@@ -165,9 +165,9 @@ namespace GallaBex.Forms
             }
 
             // A key is appended only while Value is shorter than pMaxLength. With pMaxLength at 0,
-            // no key is ever added. The delete key clears b above so nothing is appended after it.
-            if (!StringUtils.IsNullOrEmpty(b) && Value.Length < pMaxLength)
-                Value += b;
+            // no key is ever added. The delete key clears the key above so nothing is appended after it.
+            if (!StringUtils.IsNullOrEmpty(key) && Value.Length < pMaxLength)
+                Value += key;
 
             UpdateValue();
         }
@@ -219,23 +219,23 @@ namespace GallaBex.Forms
             pTextSize = 30;
             lblValue.SetTextSize(ComplexUnitType.Sp, pTextSize);
 
-            var a = decimal.Zero;
+            var amount = decimal.Zero;
 
             if (Value != "")
-                a = GetValue();
+                amount = GetValue();
 
             // A zero amount in Currency mode shows only the symbol. This covers an entry that is
             // all zeros, not just an empty one.
-            if (a == decimal.Zero && pType == KeyPadType.Currency)
+            if (amount == decimal.Zero && pType == KeyPadType.Currency)
                 lblValue.Text = pCurrencySymbol;
             else if (StringUtils.IsNullOrEmpty(Value))
                 lblValue.Text = pCurrencySymbol;
             else if (pType == KeyPadType.Currency)
             {
                 if (pCurrency)
-                    lblValue.Text = pCurrencySymbol + a.ToString("c");
+                    lblValue.Text = pCurrencySymbol + amount.ToString("c");
                 else
-                    lblValue.Text = a.ToString("c");
+                    lblValue.Text = amount.ToString("c");
             }
             else if (pType == KeyPadType.Number)
             {

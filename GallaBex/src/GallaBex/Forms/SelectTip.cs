@@ -176,11 +176,11 @@ namespace GallaBex.Forms {
                 }
                 // For fares above 10, Value holds a percentage here and is turned into a money
                 // amount of the tip base. Example: base 40.00 at 25 gives 40.00 * 0.25 = 10.00.
-                Decimal t = charges.TotalChargeForTip() * (Value / 100);
+                Decimal tip = charges.TotalChargeForTip() * (Value / 100);
                 // Rounds the tip to two places through N2 formatting, so the stored amount matches
                 // what txtValue shows. Parsing depends on the current culture using the same
                 // separators both ways.
-                Value = Convert.ToDecimal(t.ToString("N2"));
+                Value = Convert.ToDecimal(tip.ToString("N2"));
             } else {
                 switch (tag) {
                     // $2
@@ -220,16 +220,8 @@ namespace GallaBex.Forms {
 			// Replaces the list rather than clearing it, so each Show starts with a single row.
 			_fareComponents = new List<ListItem>();
 
-			ChargeInfo _charges = AppStart.ChargeInfo;
-
-			//Generic part for all charges
-			ConfirmBaseType _type = ConfirmBaseType.Fare;
-
-			//The row is not selectable
-            bool _select = false;
-                
             // Shows the trip base, not the amount the tip is computed on, as the only row.
-            _fareComponents.Add(new ListItem() { Selectable = _select, Title = "TOTAL TRIP", Value = _charges.TotalBase, Type = _type });
+            _fareComponents.Add(new ListItem() { Selectable = false, Title = "TOTAL TRIP", Value = AppStart.ChargeInfo.TotalBase, Type = ConfirmBaseType.Fare });
 		}
 
 

@@ -125,10 +125,10 @@ namespace GallaBex.Forms
             // A 90 degree turn swaps width and height, so a 320 by 240 bitmap comes out 240 by
             // 320.
             matrix.PostRotate(90); 
-            Bitmap newT = Bitmap.CreateBitmap(sig, 0, 0, sig.Width, sig.Height, matrix, true);
+            Bitmap rotated = Bitmap.CreateBitmap(sig, 0, 0, sig.Width, sig.Height, matrix, true);
 
 
-            AppStart.ChargeInfo.Signature = BitMapUtils.ToBase64String(newT);
+            AppStart.ChargeInfo.Signature = BitMapUtils.ToBase64String(rotated);
             AppStart.ProcessStep(true);
         }
 

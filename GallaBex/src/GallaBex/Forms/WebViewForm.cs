@@ -64,21 +64,21 @@ namespace GallaBex.Forms
             activity.SetContentView(Resource.Layout.WebViewWLABELForm);
 
             //Show branded label
-            Android.Webkit.WebView f;
-            f = activity.FindViewById<Android.Webkit.WebView>(Resource.Id.webViewTXT);
+            Android.Webkit.WebView webView;
+            webView = activity.FindViewById<Android.Webkit.WebView>(Resource.Id.webViewTXT);
 
-            f.LoadUrl(pageURL);
+            webView.LoadUrl(pageURL);
 
             if (!pAllowBrowserToExitApp)
             {
                 MyWebViewClient wv = new MyWebViewClient();
-                f.SetWebViewClient(wv);
+                webView.SetWebViewClient(wv);
             }
 
             //Hook our Back button
-            Button b;
+            Button btnBack;
             ImageView img;
-            b = activity.FindViewById<Button>(Resource.Id.btnSubmitForm);
+            btnBack = activity.FindViewById<Button>(Resource.Id.btnSubmitForm);
             img = activity.FindViewById<ImageView>(Resource.Id.imgTitleBarLogo);
 
             // The logo redraws the current step, while Back advances through ProcessStep(false).
@@ -86,7 +86,7 @@ namespace GallaBex.Forms
             {
                 AppStart.DisplayStep();
             };
-            b.Click += btnBack_Click;
+            btnBack.Click += btnBack_Click;
         }
     }
 }

@@ -69,8 +69,8 @@ namespace GallaBex.Utils
             }
             // Background and caption are reset on every call because a recycled view still shows
             // its previous entry.
-            GradientColor gRed = GradientColor.AllGradients()[0];
-            btn.SetBackgroundDrawable(GradientColor.NewGradient(gRed));
+            GradientColor gradient = GradientColor.AllGradients()[0];
+            btn.SetBackgroundDrawable(GradientColor.NewGradient(gradient));
             GridItem gridItem = mGridItems[position];
             btn.Text = gridItem.Text;
             btn.Tag = gridItem.Tag;

@@ -470,8 +470,7 @@ namespace GallaBex.Utils
                         }
                         else
                         {
-                            String msg = MyConstants.InvalidDevicePhoneNo;
-                            MessageForm f2 = new MessageForm(MyConstants.AppName, msg);
+                            MessageForm f2 = new MessageForm(MyConstants.AppName, MyConstants.InvalidDevicePhoneNo);
                             f2.Show();
                             return;
                         }
@@ -623,8 +622,7 @@ namespace GallaBex.Utils
                         charge.Passengers = StringUtils.IsNullOrEmpty(KeyPad.Value) ? 0 : Convert.ToInt32(KeyPad.Value);
                         if (charge.Passengers == 0)
                         {
-                            String msg = MyConstants.PassengerCountIsMissing;
-                            MessageForm f = new MessageForm(MyConstants.PassengerError, msg);
+                            MessageForm f = new MessageForm(MyConstants.PassengerError, MyConstants.PassengerCountIsMissing);
                             f.Show();
                             return;
                         }
@@ -747,8 +745,7 @@ namespace GallaBex.Utils
                             }
                             else
                             {
-                                String msg2 = MyConstants.InvalidCardLength;
-                                MessageForm f2 = new MessageForm(MyConstants.InvalidCardCaption, msg2);
+                                MessageForm f2 = new MessageForm(MyConstants.InvalidCardCaption, MyConstants.InvalidCardLength);
                                 f2.Show();
                                 return;
                             }
@@ -816,8 +813,7 @@ namespace GallaBex.Utils
 
                             if (!isAmex && cvv.Length != 3)
                             {
-                                String msg = MyConstants.InvalidCVVLength;
-                                MessageForm f = new MessageForm(MyConstants.InvalidCVVCaption, msg);
+                                MessageForm f = new MessageForm(MyConstants.InvalidCVVCaption, MyConstants.InvalidCVVLength);
                                 f.Show();
                                 return;
                             }
@@ -875,8 +871,7 @@ namespace GallaBex.Utils
                             }
                             else
                             {
-                                String msg = MyConstants.InvalidVoucherCardNo;
-                                MessageForm f = new MessageForm(MyConstants.InvalidVoucherCardCaption, msg);
+                                MessageForm f = new MessageForm(MyConstants.InvalidVoucherCardCaption, MyConstants.InvalidVoucherCardNo);
                                 f.Show();
                                 return;
                             }
@@ -1076,8 +1071,7 @@ namespace GallaBex.Utils
         /// </summary>
         private static void ShowNoPhoneSignal()
         {
-            string message = MyConstants.NoPhoneSignalIsDetected;
-            MessageForm messageForm = new MessageForm(MyConstants.ELROTIXMessage, message);
+            MessageForm messageForm = new MessageForm(MyConstants.ELROTIXMessage, MyConstants.NoPhoneSignalIsDetected);
             messageForm.Show(false);
             AppInfo.ReturnToPreviousStep();
         }

@@ -42,8 +42,7 @@ namespace GallaBex.Utils
             // millisecond.
             RequestKey = dtNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
 
-            String json = JsonConvert.SerializeObject(this);
-            return (json);
+            return JsonConvert.SerializeObject(this);
         }
 
         public void SendRequest()

@@ -155,10 +155,9 @@ namespace MobileTransWebAPI.Models
                     GallaBex.AppStart.SaveDriverInfoToDevice();
 
                     var loginInfo = GallaBex.AppStart.GetLoginInfo();
-                    long aid = result.AffiliateDriverID;
                     // After a successful login the stored UserID is replaced by the encrypted
                     // affiliate driver ID, not the value the driver typed.
-                    loginInfo.UserID = StringUtils.Encrypt(aid.ToString());
+                    loginInfo.UserID = StringUtils.Encrypt(result.AffiliateDriverID.ToString());
                     GallaBex.AppStart.SaveLoginInfo(loginInfo);
 
                     // Only an interactive login moves the app forward; a background refresh
@@ -313,15 +312,15 @@ namespace MobileTransWebAPI.Models
         {
             if (response.StatusCode == System.Net.HttpStatusCode.OK)
             {
-                FundingPayCardInfo inf3 = Newtonsoft.Json.JsonConvert.DeserializeObject<FundingPayCardInfo>(response.Content);
+                FundingPayCardInfo fundingInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<FundingPayCardInfo>(response.Content);
 
                 // For delayed funding, a 200 reply with an ErrorMessage means no funding is
                 // available, and the form is not opened.
-                if (!LanvoDex.StringUtils.IsNullOrEmpty(inf3.ErrorMessage))
+                if (!LanvoDex.StringUtils.IsNullOrEmpty(fundingInfo.ErrorMessage))
                 {
                     GallaBex.AppInfo.ResetIdleTimeout();
                     GallaBex.AppInfo.CurrentStep = GallaBex.Enums.AppStep.Configuration;
-                    GallaBex.Forms.MessageForm msg2 = new GallaBex.Forms.MessageForm("No One Available.", inf3.ErrorMessage);
+                    GallaBex.Forms.MessageForm msg2 = new GallaBex.Forms.MessageForm("No One Available.", fundingInfo.ErrorMessage);
                     msg2.FontSize = 28;
                     msg2.Show();
                 }
@@ -329,8 +328,8 @@ namespace MobileTransWebAPI.Models
                 {
                     // This flag decides which endpoint RequestFunding calls and which title its
                     // result uses, so it must be set before the form opens.
-                    inf3.DelayedFunding = true;
-                    GallaBex.Forms.FundPayCard.MyFundingInfo = inf3;
+                    fundingInfo.DelayedFunding = true;
+                    GallaBex.Forms.FundPayCard.MyFundingInfo = fundingInfo;
                     new GallaBex.Forms.FundPayCard().Show();
                 }
             }
@@ -367,21 +366,21 @@ namespace MobileTransWebAPI.Models
         {
             if (response.StatusCode == System.Net.HttpStatusCode.OK)
             {
-                LanvoDex.Banking.FundsTransferResponse rt = Newtonsoft.Json.JsonConvert.DeserializeObject<LanvoDex.Banking.FundsTransferResponse>(response.Content);
+                LanvoDex.Banking.FundsTransferResponse transferResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<LanvoDex.Banking.FundsTransferResponse>(response.Content);
                 GallaBex.AppInfo.ResetIdleTimeout();
 
-                string t;
+                string title;
                 // A delayed request is titled as a rejection whatever ReturnMessage says; only the
                 // text comes from the server.
                 if (GallaBex.Forms.FundPayCard.MyFundingInfo.DelayedFunding)
                 {
-                    t = "Funding Rejected";
+                    title = "Funding Rejected";
                 }
                 else
                 {
-                    t = "Funding";
+                    title = "Funding";
                 }
-                GallaBex.Forms.MessageForm msg3 = new GallaBex.Forms.MessageForm(t, rt.ReturnMessage, false, true);
+                GallaBex.Forms.MessageForm msg3 = new GallaBex.Forms.MessageForm(title, transferResponse.ReturnMessage, false, true);
                 msg3.FontSize = 30;
                 msg3.Show();
             }

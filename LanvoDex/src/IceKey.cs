@@ -261,7 +261,7 @@ namespace LanvoDex
             int len = pText.Length % 8;
             pText += StringUtils.Spacer(8 - len);
 
-            sbyte[] plainText = new sbyte[pText.Length];
+            sbyte[] cipherText = new sbyte[pText.Length];
 
             sbyte[] plain = StringUtils.StrToSByteArray(pText);
             sbyte[] subKey = StringUtils.StrToSByteArray(pKey);
@@ -282,48 +282,48 @@ namespace LanvoDex
                 Encrypt(plainArray, cipherArray);
 
                 for (int z = 0; z < 8; z++)
-                    plainText[x + z] = cipherArray[z];
+                    cipherText[x + z] = cipherArray[z];
 
 
             }
             this.Clear();
             
-            return StringUtils.SBytesToHex(plainText);
+            return StringUtils.SBytesToHex(cipherText);
 
         }
 
         public string Decrypt(string pText)
         {
-            string t = pText.Right(8);
+            string key = pText.Right(8);
             string text = pText.Remove(pText.Length - 8);
-            return this.Decrypt(text, t);
+            return this.Decrypt(text, key);
         }
 
         public string Decrypt(string pText, string pKey)
         {
-            sbyte[] plain = StringUtils.HexToSBytes(pText);
+            sbyte[] cipher = StringUtils.HexToSBytes(pText);
 
-            byte[] cipherText = new byte[plain.Length];
+            byte[] plainText = new byte[cipher.Length];
 
             sbyte[] subKey = StringUtils.StrToSByteArray(pKey);
 
             this.SetKey(subKey);
 
-            for (int x = 0; x < plain.Length; x += 8)
+            for (int x = 0; x < cipher.Length; x += 8)
             {
-                sbyte[] plainArray = new sbyte[8];
-                sbyte[] cipherArray;
+                sbyte[] cipherArray = new sbyte[8];
+                sbyte[] plainArray;
 
                 for (int y = 0; y < 8; y++)
                 {
-                    plainArray[y] = plain[x + y];
+                    cipherArray[y] = cipher[x + y];
                 }
 
-                cipherArray = new sbyte[8];
-                Decrypt(plainArray, cipherArray);
+                plainArray = new sbyte[8];
+                Decrypt(cipherArray, plainArray);
 
                 for (int z = 0; z < 8; z++)
-                    cipherText[x + z] = (byte)cipherArray[z];
+                    plainText[x + z] = (byte)plainArray[z];
  
 
             }
@@ -332,7 +332,7 @@ namespace LanvoDex
 
 
             Encoding enc = new ASCIIEncoding();
-            return enc.GetString(cipherText).TrimEnd(' ');
+            return enc.GetString(plainText).TrimEnd(' ');
 
         }   
       

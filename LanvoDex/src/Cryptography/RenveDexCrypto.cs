@@ -522,8 +522,8 @@ namespace LanvoDex.Cryptography
             {
                 byte[] Data;
                 byte[] Key;
-                byte[] DecyptData;
-                byte[] KeyBuffer;
+                byte[] PrevBlock;
+                byte[] CipherBlock;
                 byte[] DataBuffer;
                 int i, j, tmp;
                 string t = "";
@@ -539,22 +539,22 @@ namespace LanvoDex.Cryptography
                     case 8:
                     case 16:
                     case 24:
-                        KeyBuffer = new byte[8];  
-                        DecyptData = new byte[8];
+                        CipherBlock = new byte[8];  
+                        PrevBlock = new byte[8];
                         for (i = 0; i < 8; i++)
                         {
-                            DecyptData[i] = 0x00;
+                            PrevBlock[i] = 0x00;
                         }
                         for (i = 0; i < tmp; i++)
                         {
-                            Array.Copy(Data, i * 8, KeyBuffer, 0, 8);
-                            if (!Decrypt(KeyBuffer, Key, out DataBuffer))
+                            Array.Copy(Data, i * 8, CipherBlock, 0, 8);
+                            if (!Decrypt(CipherBlock, Key, out DataBuffer))
                             {
                                 return t;
                             }
                             for (j = 0; j < 8; j++)
                             {
-                                DataBuffer[j] ^= DecyptData[j];
+                                DataBuffer[j] ^= PrevBlock[j];
                             }
                             foreach (var d in DataBuffer)
                             {
@@ -569,7 +569,7 @@ namespace LanvoDex.Cryptography
                                 }
                                 t += Convert.ToChar(d);
                             }
-                            Array.Copy(KeyBuffer, DecyptData, 8);
+                            Array.Copy(CipherBlock, PrevBlock, 8);
                         }
                         return t;
                     default:

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace GallaBex.Tests
 {
-    // Destination search and driving directions (J18), against the ride service's map endpoints.
+    // Destination search and driving directions, against the ride service's map endpoints.
     [Collection("CardReader")]
     public class DirectionsTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GallaBex.Tests
 {
-    // The settings menu's charge customers, training manual and admin, and new versions (J13-J15, J19).
+    // The settings menu's charge customers, training manual and admin, and new versions.
     [Collection("CardReader")]
     public class MenuTests : IDisposable
     {

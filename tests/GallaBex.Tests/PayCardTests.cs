@@ -16,7 +16,7 @@ using ZXing.QrCode;
 
 namespace GallaBex.Tests
 {
-    // The pay card of driver 1007 (Gus): self-redemption (J10), delayed funding (J11), his QR code (J12).
+    // The pay card of driver 1007 (Gus): self-redemption, delayed funding, his QR code.
     [Collection("CardReader")]
     public class PayCardTests : IDisposable
     {

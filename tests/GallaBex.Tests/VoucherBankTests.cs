@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GallaBex.Tests
 {
-    // Kiosk vouchers (J8) and the bank routing info with its voided check (J9), from the settings menu.
+    // Kiosk vouchers and the bank routing info with its voided check, from the settings menu.
     [Collection("CardReader")]
     public class VoucherBankTests : System.IDisposable
     {
